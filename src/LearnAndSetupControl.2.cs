@@ -16,14 +16,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using OpenCvSharp;
 using OpenCvSharp.Extensions;
-using WiseDetector.IPC;
-using WiseDetector.Log;
-using WiseDetector.Play;
-using WiseDetector.Util;
-using static WiseDetector.Common;
-using static WiseDetector.Common.StringIDs;
 using static WiseDetector.LearnAndSetupControl;
 using static WiseDetector.WiseDetectorForm;
+using WiseDetector.Common;
+using WiseDetector.CustomUI;
+using Size = System.Drawing.Size;
+using Point = System.Drawing.Point;
 
 namespace WiseDetector
 {

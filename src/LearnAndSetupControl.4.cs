@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using FFmpeg.AutoGen;
 using OpenCvSharp;
 using Size = OpenCvSharp.Size;
 using Cyotek.Windows.Forms;
@@ -271,7 +270,7 @@ namespace WiseDetector
             // applied and saved.
             if (trackBar_Sensitivity.Value > 0 && trackBar_Sensitivity.Value <= 100)
             {
-                int nRst = wisedet_alg_setSensitivity(_pAlg, (uint)trackBar_Sensitivity.Value);
+                int nRst = (int)wisedet_alg_setSensitivity(_pAlg, (uint)trackBar_Sensitivity.Value);
 
                 requestResultOntime();
                 // Saves only when an object row is selected, since the JSON belongs to that
@@ -765,7 +764,7 @@ namespace WiseDetector
                 {
                     // Exports the freshly initialised algorithm to the object's .bin path, so the
                     // saved model matches the reset state.
-                    int retExp = wisedet_alg_exportModel_bstr(_pAlg, this.objectDirPath + @"\" + folderName + @"\" + folderName +".bin");
+                    int retExp = (int)wisedet_alg_exportModel_bstr(_pAlg, this.objectDirPath + @"\" + folderName + @"\" + folderName +".bin");
                     deleteSnapshot(folderName, true);
                 }
             } 

@@ -3,13 +3,9 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using WiseDetector.Common;
-using WiseDetector.Object_Detection;
 using System.IO;
 using Newtonsoft.Json;
-using SsmSdkWrapper;
 using ListViewEmbeddedControls;
-using WisenetSDK;
-using WiseDetector.ConfigurationData;
 
 namespace WiseDetector
 {
@@ -128,7 +124,7 @@ namespace WiseDetector
         {
             if (isGetinitChannel)
             {
-                DeviceManagerSingleton.Instance.GetDevice(firstItemMac, out Common.WisenetDevice device);
+                DeviceManagerSingleton.Instance.GetDevice(firstItemMac, out Common.FensafenDevice device);
                 CreateChannelBtn(device.MaxChannel);
                 timerGetChennel.Stop();
                 // The cast assumes the hosting form is a WiseDetectorForm.

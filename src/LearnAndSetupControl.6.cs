@@ -1,12 +1,6 @@
 using Cyotek.Windows.Forms;
-using RaldatraLibs;
-using FFmpeg.AutoGen;
 using OpenCvSharp;
-using OpenCvSharp.Blob;
 using OpenCvSharp.Extensions;
-using OpenCvSharp.ML;
-using Serilog;
-using SsmSdkWrapper;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using WiseDetector.Common;
+using EnumList = WiseDetector.Common.EnumList;
 
 namespace WiseDetector
 {

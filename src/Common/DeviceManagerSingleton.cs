@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using ssm = SsmSdkWrapper;
 using WiseDetector.Common.EnumList;
-using WiseDetector.Common.Util;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 

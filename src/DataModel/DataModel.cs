@@ -200,7 +200,7 @@ namespace WiseDetector.DataModel
         public List<string> systemlogTypes { get; set; }
         public bool utcTimeSearch { get; set; }
         public bool localTimeSearch { get; set; }
-        public List<Capability> capabilities { get; set; }
+        public List<SearchCapability> capabilities { get; set; }
     }
 
     public class SearchCapability
@@ -348,5 +348,20 @@ namespace WiseDetector.DataModel
         public int hour { get; set; }
 
         public int minute { get; set; }
+    }
+    public class Coordinates
+    {
+        public int x { get; set; }
+        public int y { get; set; }
+    }
+    public class MinMax
+    {
+        public int min { get; set; }
+        public int max { get; set; }
+    }
+    public class DistanceSpeedUnit
+    {
+        public Kph kph { get; set; }
+        public Mph mph { get; set; }
     }
 }

@@ -1,0 +1,12 @@
+namespace WiseDetector.Common.EnumList
+{
+    public enum FuncResult
+    {
+        Success,
+        Fail,
+        Error,
+        InvalidArgument,
+        DeviceNotFound,
+        AlreadyExist,
+    }
+}
