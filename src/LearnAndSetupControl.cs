@@ -763,8 +763,10 @@ namespace WiseDetector
                 isImageImport = false;
                 imageImport_savePath = string.Empty;
             }
-            // Both branches end with an empty AOIList.
+            // Both branches end with an empty AOIList, which a trained detector then fills with
+            // its detections on a new snapshot.
             AOIList.Clear();
+            requestResultOntime();
             pictureBox1.Refresh();
             Cursor.Current = Cursors.Default;
         }
