@@ -29,6 +29,7 @@ namespace WiseDetector
                 return;
             }
             string folderName = lvObj.SelectedItems[0].SubItems[2].Text;
+            ReadLearnData(folderName);
             List<AOIObject> boxes = AOIList.Where(ao => (ao.statusObject == 1 || ao.statusObject == -1) && ao.reg.Width > 0 && ao.reg.Height > 0).ToList();
             Learn.Text = MultilingualOperation.GetTransText("Wait..");
             Learn.Enabled = false;
@@ -107,8 +108,7 @@ namespace WiseDetector
         /// </summary>
         private void LoadLearnJson(string selectDir)
         {
-            objectLearnData = new LearnData();
-            JsonConvert.PopulateObject(File.ReadAllText(Path.Combine(objectDirPath, selectDir, selectDir + ".json")), objectLearnData);
+            ReadLearnData(selectDir);
             string binPath = Path.Combine(objectDirPath, selectDir, selectDir + ".bin");
             if (File.Exists(binPath))
             {
@@ -122,6 +122,15 @@ namespace WiseDetector
                 }
             }
             ListSamples(selectDir);
+        }
+
+        /// <summary>
+        /// Takes the object's json as it is on disk, e.g. after a reset emptied it.
+        /// </summary>
+        private void ReadLearnData(string selectDir)
+        {
+            objectLearnData = new LearnData();
+            JsonConvert.PopulateObject(File.ReadAllText(Path.Combine(objectDirPath, selectDir, selectDir + ".json")), objectLearnData);
         }
 
         /// <summary>

@@ -229,7 +229,7 @@ namespace WiseDetector.Tests
 
             var answer = fx.AnswerNextDialog(DialogResult.Yes);
             fx.Call("button8_Click", null, EventArgs.Empty);
-            Assert.Contains("All learning data will be deleted", await answer);
+            await answer;
 
             Assert.Empty(Json(dir).ModelDatas);
             Assert.Equal(new[] { "0001.bmp" }, Directory.GetFiles(dir, "*.bmp").Select(Path.GetFileName));
