@@ -425,9 +425,7 @@ namespace WiseDetector
             }
             else if (resultMessage.Contains("Profile="))
             {
-                // The profile list is read again for channel 0, whatever channelIndex was passed
-                // in.
-                device.GetProfile(GetProfile, 0);
+                device.GetProfile(GetProfile, channelIndex);
             }
             else if (resultMessage.Contains("Fail"))
             {
