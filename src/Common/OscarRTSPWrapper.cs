@@ -14,7 +14,6 @@ namespace WiseDetector.Common
     /// Reads a camera's RTSP stream and hands each decoded frame on through videoEvent. The
     /// stream is decoded by the ffmpeg program, which writes raw BGR24 frames to its standard
     /// output; the frame size is read from the stream description it prints on standard error.
-    /// The caller shows the frames in its image box.
     /// </summary>
     public class OscarRTSPWrapper
     {
@@ -28,6 +27,7 @@ namespace WiseDetector.Common
         private string url;
         private string user;
         private string password;
+        private ImageBoxEx imageBox;
         private Process ffmpeg;
         private int width;
         private bool playing;
@@ -38,6 +38,7 @@ namespace WiseDetector.Common
             this.url = url;
             this.user = user;
             this.password = password;
+            this.imageBox = imageBox;
         }
 
         /// <summary>
@@ -150,16 +151,26 @@ namespace WiseDetector.Common
                 StreamFrameNum++;
                 if (playing)
                 {
-                    CurrentFrameNum = StreamFrameNum;
+                    byte[] data = frame;
+                    long number = StreamFrameNum;
+                    frame = new byte[frame.Length];
                     try
                     {
-                        videoEvent?.Invoke(frame);
+                        // Handed on from the image box's thread, where Play and Pause are called,
+                        // so no frame follows a Pause.
+                        imageBox.Invoke(new Action(() =>
+                        {
+                            if (playing)
+                            {
+                                CurrentFrameNum = number;
+                                videoEvent?.Invoke(data);
+                            }
+                        }));
                     }
                     catch (Exception ex)
                     {
                         Trace.WriteLine(ex);
                     }
-                    frame = new byte[frame.Length];
                 }
                 got = 0;
             }
