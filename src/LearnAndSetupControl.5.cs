@@ -187,7 +187,7 @@ namespace WiseDetector
                         System.Windows.Forms.Cursor.Current = Cursors.Default;
                         return;
                     }
-                    imageImport_savePath = System.IO.Path.Combine(objectDirPath, objectName) + "\\" + openFileDialog.SafeFileName;
+                    imageImport_savePath = (System.IO.Path.Combine(objectDirPath, objectName) + "\\" + openFileDialog.SafeFileName).Replace('\\', Path.DirectorySeparatorChar);
                     // The saved name always ends in .bmp. Two sources that differ only by
                     // extension therefore collide on the existence check below.
                     imageImport_savePath = Path.ChangeExtension(imageImport_savePath, ".bmp");
@@ -197,7 +197,7 @@ namespace WiseDetector
                         // An existing file is never overwritten; the import stops instead.
                         if (!File.Exists(imageImport_savePath))
                         {
-                            image.Save(imageImport_savePath, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            image.Save(imageImport_savePath, System.Drawing.Imaging.ImageFormat.Bmp);
                         }
                         else
                         {

@@ -670,9 +670,9 @@ namespace WiseDetector
                     // The shown image is copied and the copy is saved, so the displayed Bitmap is
                     // not touched.
                     using (Bitmap tmp = new Bitmap(pictureBox1.Image))
-                    {            tmp.Save(Path.Combine(objectDirPath, curObjName) + @"\" + CapImageName + ".bmp", System.Drawing.Imaging.ImageFormat.Jpeg);
+                    {            tmp.Save((Path.Combine(objectDirPath, curObjName) + @"\" + CapImageName + ".bmp").Replace('\\', Path.DirectorySeparatorChar), System.Drawing.Imaging.ImageFormat.Bmp);
                     }
-                    cvImg = new Mat(Path.Combine(objectDirPath, curObjName) + @"\" + CapImageName + ".bmp", ImreadModes.Unchanged);
+                    cvImg = new Mat((Path.Combine(objectDirPath, curObjName) + @"\" + CapImageName + ".bmp").Replace('\\', Path.DirectorySeparatorChar), ImreadModes.Unchanged);
                 }
 
                 Bitmap bitmap = BitmapConverter.ToBitmap(cvImg);
