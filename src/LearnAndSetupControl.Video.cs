@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
-using WiseDetector.Common;
-using WiseDetector.Common.EnumList;
 
 namespace WiseDetector
 {
@@ -25,36 +23,35 @@ namespace WiseDetector
             }
             try
             {
-                if (oscar == null || !pic2Playing || oscar.CurrentFrameNum == lastVideoFrameNum)
+                if (oscar == null || !pic2Playing)
                 {
-                    if (oscar == null || !pic2Playing)
-                    {
-                        lastVideoFrameTime = DateTime.Now;
-                    }
-                    else if ((DateTime.Now - lastVideoFrameTime).TotalSeconds >= 5)
-                    {
-                        Invoke(new MethodInvoker(() =>
-                        {
-                            SetConnectStatusLabel(connectionFailMsg);
-                            circleProgress1.Visible = false;
-                            button1.Visible = true;
-                            panel_inform.Visible = true;
-                            if ((DateTime.Now - lastReconnect).TotalSeconds >= 10)
-                            {
-                                ConnectSelectedChannel();
-                            }
-                        }));
-                    }
-                    return;
+                    lastVideoFrameTime = DateTime.Now;
                 }
-                lastVideoFrameNum = oscar.CurrentFrameNum;
-                lastVideoFrameTime = DateTime.Now;
-                Invoke(new MethodInvoker(() =>
+                else if (oscar.CurrentFrameNum != lastVideoFrameNum)
                 {
-                    ay();
-                    button1.Visible = false;
-                    pictureBox1.Visible = true;
-                }));
+                    lastVideoFrameNum = oscar.CurrentFrameNum;
+                    lastVideoFrameTime = DateTime.Now;
+                    Invoke(new MethodInvoker(() =>
+                    {
+                        ay();
+                        button1.Visible = false;
+                        pictureBox1.Visible = true;
+                    }));
+                }
+                else if ((DateTime.Now - lastVideoFrameTime).TotalSeconds >= 5)
+                {
+                    Invoke(new MethodInvoker(() =>
+                    {
+                        SetConnectStatusLabel(connectionFailMsg);
+                        circleProgress1.Visible = false;
+                        button1.Visible = true;
+                        panel_inform.Visible = true;
+                        if ((DateTime.Now - lastReconnect).TotalSeconds >= 10)
+                        {
+                            ConnectSelectedChannel();
+                        }
+                    }));
+                }
             }
             catch (Exception ex)
             {
@@ -72,23 +69,19 @@ namespace WiseDetector
         }
 
         /// <summary>
-        /// Asks the selected camera for the selected channel's profiles again; GetProfile then
-        /// fetches the RTSP address and UpdateURI hands it to oscar.
+        /// Connects the selected camera's selected channel again (SelectChannel asks for its
+        /// profile, and UpdateURI hands the new address to oscar).
         /// </summary>
         private void ConnectSelectedChannel()
         {
             lastReconnect = DateTime.Now;
-            FensafenDevice device;
-            if (listView1.SelectedItems.Count == 0 || DeviceManagerSingleton.Instance.GetDevice(listView1.SelectedItems[0].SubItems[6].Text, out device) != FuncResult.Success)
-            {
-                return;
-            }
+            // A stream that could not be opened at the start was never played.
             if (oscar != null && pic2Playing)
             {
                 oscar.Play();
             }
             WiseDetectorForm form = ParentForm as WiseDetectorForm;
-            device.GetProfile(GetProfile, form != null ? form.selectChannel : 0);
+            SelectChannel(form != null ? form.selectChannel : 0);
         }
     }
 }
