@@ -32,6 +32,14 @@ namespace Cyotek.Windows.Forms
 
         public Color SelectionColor { get; set; } = Color.Green;
 
+        /// <summary>
+        /// Control pixels per image pixel.
+        /// </summary>
+        public double ZoomFactor
+        {
+            get { return zoom; }
+        }
+
         public void ZoomToFit()
         {
             if (image != null && ClientSize.Width > 0 && ClientSize.Height > 0)
