@@ -49,7 +49,13 @@ namespace WiseDetector.Tests
 
         public void Dispose()
         {
-            fixture.Run(() => item.Remove());
+            fixture.Run(() =>
+            {
+                fixture.Get<Button>("button_pause").Text = "Snapshot";
+                fixture.Get<Button>("btn_AllDelete").Visible = false;
+                box.SelectionRegion = RectangleF.Empty;
+                item.Remove();
+            });
             fixture.Set("isVideoStop", false);
             if (Directory.Exists(folder))
             {
