@@ -21,22 +21,25 @@ namespace WiseDetector.Tests
         private readonly ImageBoxEx box;
         private readonly ListViewItem item = new ListViewItem(new[] { "", "1", Name, "" });
         private readonly string folder = Path.Combine(Application.StartupPath, "WD_Objects", Name);
+        private readonly string status;
 
         public BoxTests(ProgramFixture fixture)
         {
             this.fixture = fixture;
             box = fixture.Get<ImageBoxEx>("pictureBox1");
+            // The snapshot is taken from live video, once the "Connecting..." panel is gone.
+            ProgramFixture.WaitFor(() => box.Image != null && !fixture.Get<Panel>("panel_inform").Visible, 60000);
+            status = fixture.Run(() => fixture.Get<Label>("connectStatusLabel").Text);
             ListView objects = fixture.Get<ListView>("lvObj");
             fixture.Run(() => objects.Items.Add(item).Selected = true);
             fixture.Set("isVideoStop", true);
+            fixture.Set("pic2Playing", false);
             fixture.Call("InitWiseDetector");
-            fixture.Call("ay");
             fixture.Set("drawNega", false);
             fixture.Run(() =>
             {
                 fixture.Get<Button>("button_pause").Text = "Play";
                 fixture.Get<Button>("btn_AllDelete").Visible = true;
-                box.Visible = true;
                 box.Image = new Bitmap(640, 480);
                 box.ZoomToFit();
             });
@@ -55,8 +58,10 @@ namespace WiseDetector.Tests
                 fixture.Get<Button>("btn_AllDelete").Visible = false;
                 box.SelectionRegion = RectangleF.Empty;
                 item.Remove();
+                fixture.Get<Label>("connectStatusLabel").Text = status;
             });
             fixture.Set("isVideoStop", false);
+            fixture.Set("pic2Playing", true);
             if (Directory.Exists(folder))
             {
                 Directory.Delete(folder, true);
@@ -71,8 +76,8 @@ namespace WiseDetector.Tests
         {
             fixture.Run(() =>
             {
-                RectangleF at = box.GetOffsetRectangle(new RectangleF(x, y, 0, 0));
-                MouseEventArgs e = new MouseEventArgs(button, 1, (int)Math.Ceiling(at.X), (int)Math.Ceiling(at.Y), 0);
+                RectangleF at = box.GetOffsetRectangle(new RectangleF(x, y, 1, 1));
+                MouseEventArgs e = new MouseEventArgs(button, 1, (int)Math.Round(at.X + at.Width / 2), (int)Math.Round(at.Y + at.Height / 2), 0);
                 typeof(Control).GetMethod("OnMouse" + kind, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { e });
             });
         }
