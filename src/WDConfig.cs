@@ -128,9 +128,10 @@ namespace WiseDetector
                             {
                                 // Empty child elements are skipped, so an empty Language entry
                                 // leaves UserLanguage unchanged.
+                                // DecryptXml returns null instead of throwing when it fails.
                                 if (string.IsNullOrEmpty(node.InnerText) == false)
                                 {
-                                    if (node.Name == "Language") UserLanguage = encrypt.DecryptXml(node.InnerText);
+                                    if (node.Name == "Language") UserLanguage = encrypt.DecryptXml(node.InnerText) ?? "English";
                                 }
                             }
                         }
