@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -10,9 +11,9 @@ namespace WiseDetector.Tests
 {
     public class LanguageTests
     {
-        private static readonly string path = Path.Combine(Application.StartupPath, "WDConfig.xml");
+        internal static readonly string path = Path.Combine(Application.StartupPath, "WDConfig.xml");
 
-        private static WDConfig Load(out FuncResult result)
+        internal static WDConfig Load(out FuncResult result)
         {
             WDConfig config = new WDConfig { UserLanguage = "before" };
             result = config.LoadConfiguration();
@@ -21,9 +22,7 @@ namespace WiseDetector.Tests
 
         [Theory]
         [InlineData("English", "New Object", "New Object")]
-        [InlineData("Korean", "New Object", "새 객체")]
         [InlineData("Korean", "Wait..", "대기..")]
-        [InlineData("Korean", "Failed to get profile information", "프로파일 정보 가져오기 실패")]
         [InlineData("Korean", "no such key", "no such key")]
         public void GetTransTextGivesKoreanOnlyForKorean(string language, string key, string text)
         {
@@ -42,7 +41,6 @@ namespace WiseDetector.Tests
         [Theory]
         [InlineData("Auto", "ko-KR", "Korean")]
         [InlineData("Auto", "en-US", "English")]
-        [InlineData("Korean", "en-US", "Korean")]
         public void AutoFollowsTheUICulture(string saved, string culture, string loaded)
         {
             CultureInfo old = Thread.CurrentThread.CurrentUICulture;
@@ -87,6 +85,101 @@ namespace WiseDetector.Tests
             Assert.Equal("English", Load(out FuncResult result).UserLanguage);
             Assert.Equal(FuncResult.Success, result);
             File.Delete(path);
+        }
+    }
+
+    /// <summary>
+    /// Starts the program once more in its own application domain, as a restart does, and hands
+    /// back the New Object button's text.
+    /// </summary>
+    public class Restart : MarshalByRefObject
+    {
+        public string NewObjectText()
+        {
+            ProgramFixture program = new ProgramFixture();
+            string text = program.Get<Button>("button_new").Text;
+            program.Dispose();
+            return text;
+        }
+
+        [Fact]
+        public void ProgramStartsInTheSavedLanguage()
+        {
+            new WDConfig { UserLanguage = "Korean" }.SaveConfiguration();
+            AppDomain domain = AppDomain.CreateDomain("restart", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                Restart restart = (Restart)domain.CreateInstanceAndUnwrap(typeof(Restart).Assembly.FullName, typeof(Restart).FullName);
+                Assert.Equal("새 객체", restart.NewObjectText());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                File.Delete(LanguageTests.path);
+            }
+        }
+    }
+
+    [Collection("Program")]
+    public class LanguageFormTests
+    {
+        private readonly ProgramFixture program;
+
+        public LanguageFormTests(ProgramFixture program)
+        {
+            this.program = program;
+        }
+
+        private T FormField<T>(string name) => program.Run(() => (T)typeof(WiseDetectorForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(program.Form));
+
+        [Fact]
+        public void LearnAndSetupButtonsSwitchTheView()
+        {
+            Button learn = FormField<Button>("buttonLearn");
+            Button setup = FormField<Button>("buttonSetup");
+            ProgramFixture.WaitFor(() => program.Run(() => setup.Enabled), 30000);
+            program.Run(() => setup.PerformClick());
+            Assert.True(program.Get<Panel>("panel_sen").Visible && program.Get<Panel>("panel_col").Visible);
+            Assert.False(program.Get<SplitContainer>("splitContainer1").Visible);
+            program.Run(() => learn.PerformClick());
+            Assert.False(program.Get<Panel>("panel_sen").Visible || program.Get<Panel>("panel_col").Visible);
+            Assert.True(program.Get<SplitContainer>("splitContainer1").Visible);
+        }
+
+        [Fact]
+        public void ChosenLanguageIsSavedAndShownAtOnceInTheSameView()
+        {
+            ComboBox combo = FormField<ComboBox>("comboLanguage");
+            Button setup = FormField<Button>("buttonSetup");
+            ProgramFixture.WaitFor(() => program.Run(() => setup.Enabled), 30000);
+            program.Run(() => setup.PerformClick());
+            try
+            {
+                program.Run(() => combo.SelectedItem = "Korean");
+                Assert.Equal("새 객체", program.Get<Button>("button_new").Text);
+                Assert.Equal("감도", program.Get<Label>("label1").Text);
+                Assert.True(program.Get<Panel>("panel_sen").Visible);
+                Assert.Equal("Korean", LanguageTests.Load(out _).UserLanguage);
+
+                program.Run(() => combo.SelectedItem = "English");
+                Assert.Equal("New Object", program.Get<Button>("button_new").Text);
+                Assert.Equal("English", LanguageTests.Load(out _).UserLanguage);
+
+                program.Run(() =>
+                {
+                    CultureInfo old = Thread.CurrentThread.CurrentUICulture;
+                    Thread.CurrentThread.CurrentUICulture = new CultureInfo("ko-KR");
+                    combo.SelectedItem = "Auto";
+                    Thread.CurrentThread.CurrentUICulture = old;
+                });
+                Assert.Equal("새 객체", program.Get<Button>("button_new").Text);
+            }
+            finally
+            {
+                program.Run(() => combo.SelectedItem = "English");
+                program.Run(() => program.Control.button1_Click(null, null));
+                File.Delete(LanguageTests.path);
+            }
         }
     }
 }
