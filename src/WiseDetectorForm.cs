@@ -16,7 +16,7 @@ namespace WiseDetector
 
         private Button buttonLearn = new Button { Text = "Learn", Location = new Point(8, 6), Size = new Size(90, 28), Enabled = false };
         private Button buttonSetup = new Button { Text = "Setup", Location = new Point(104, 6), Size = new Size(90, 28), Enabled = false };
-        private ComboBox comboLanguage = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(1100, 9), Size = new Size(120, 24), Anchor = AnchorStyles.Top | AnchorStyles.Right };
+        private ComboBox comboLanguage = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(200, 8), Size = new Size(100, 24) };
         private bool setupView;
 
         public WiseDetectorForm()
