@@ -16,7 +16,7 @@ namespace WiseDetector
 
         private Button buttonLearn = new Button { Text = "Learn", Location = new Point(8, 6), Size = new Size(90, 28), Enabled = false };
         private Button buttonSetup = new Button { Text = "Setup", Location = new Point(104, 6), Size = new Size(90, 28), Enabled = false };
-        private ComboBox comboLanguage = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(200, 8), Size = new Size(100, 24) };
+        private RadioButton[] radioLanguage = new RadioButton[3];
         private bool setupView;
 
         public WiseDetectorForm()
@@ -24,7 +24,7 @@ namespace WiseDetector
             Text = "WiseDetector";
             ClientSize = new Size(1280, 760);
             Panel top = new Panel { Dock = DockStyle.Top, Height = 40 };
-            top.Controls.AddRange(new Control[] { buttonLearn, buttonSetup, comboLanguage });
+            top.Controls.AddRange(new Control[] { buttonLearn, buttonSetup });
             LearnAndSetupControl control = LearnAndSetupControl.Instance;
             control.Dock = DockStyle.Fill;
             Controls.AddRange(new Control[] { control, top });
@@ -33,19 +33,30 @@ namespace WiseDetector
             buttonLearn.Click += (s, e) => setupView = false;
             buttonSetup.Click += (s, e) => setupView = true;
 
-            comboLanguage.Items.AddRange(new object[] { "English", "Korean", "Auto" });
-            comboLanguage.SelectedItem = MultilingualOperation.Language == "Korean" ? "Korean" : "English";
-            comboLanguage.SelectedIndexChanged += comboLanguage_SelectedIndexChanged;
+            // Radio buttons, not a drop-down list: the live video takes the focus on every frame.
+            string[] languages = { "English", "Korean", "Auto" };
+            for (int i = 0; i < languages.Length; i++)
+            {
+                radioLanguage[i] = new RadioButton { Text = languages[i], Location = new Point(210 + 80 * i, 10), Size = new Size(75, 22) };
+                radioLanguage[i].Checked = languages[i] == (MultilingualOperation.Language == "Korean" ? "Korean" : "English");
+                radioLanguage[i].CheckedChanged += radioLanguage_CheckedChanged;
+                top.Controls.Add(radioLanguage[i]);
+            }
         }
 
         /// <summary>
         /// Saves the chosen language and loads it back, so that "Auto" is resolved by WDConfig's
         /// own rule, then translates the screen again in the view the user is on.
         /// </summary>
-        private void comboLanguage_SelectedIndexChanged(object sender, EventArgs e)
+        private void radioLanguage_CheckedChanged(object sender, EventArgs e)
         {
+            RadioButton radio = (RadioButton)sender;
+            if (radio.Checked == false)
+            {
+                return;
+            }
             WDConfig config = new WDConfig();
-            config.UserLanguage = (string)comboLanguage.SelectedItem;
+            config.UserLanguage = radio.Text;
             config.SaveConfiguration();
             config.LoadConfiguration();
             MultilingualOperation.Language = config.UserLanguage;

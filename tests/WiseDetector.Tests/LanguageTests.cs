@@ -149,19 +149,19 @@ namespace WiseDetector.Tests
         [Fact]
         public void ChosenLanguageIsSavedAndShownAtOnceInTheSameView()
         {
-            ComboBox combo = FormField<ComboBox>("comboLanguage");
+            RadioButton[] radio = FormField<RadioButton[]>("radioLanguage");
             Button setup = FormField<Button>("buttonSetup");
             ProgramFixture.WaitFor(() => program.Run(() => setup.Enabled), 30000);
             program.Run(() => setup.PerformClick());
             try
             {
-                program.Run(() => combo.SelectedItem = "Korean");
+                program.Run(() => radio[1].PerformClick());
                 Assert.Equal("새 객체", program.Get<Button>("button_new").Text);
                 Assert.Equal("감도", program.Get<Label>("label1").Text);
                 Assert.True(program.Get<Panel>("panel_sen").Visible);
                 Assert.Equal("Korean", LanguageTests.Load(out _).UserLanguage);
 
-                program.Run(() => combo.SelectedItem = "English");
+                program.Run(() => radio[0].PerformClick());
                 Assert.Equal("New Object", program.Get<Button>("button_new").Text);
                 Assert.Equal("English", LanguageTests.Load(out _).UserLanguage);
 
@@ -169,14 +169,14 @@ namespace WiseDetector.Tests
                 {
                     CultureInfo old = Thread.CurrentThread.CurrentUICulture;
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo("ko-KR");
-                    combo.SelectedItem = "Auto";
+                    radio[2].PerformClick();
                     Thread.CurrentThread.CurrentUICulture = old;
                 });
                 Assert.Equal("새 객체", program.Get<Button>("button_new").Text);
             }
             finally
             {
-                program.Run(() => combo.SelectedItem = "English");
+                program.Run(() => radio[0].PerformClick());
                 program.Run(() => program.Control.button1_Click(null, null));
                 File.Delete(LanguageTests.path);
             }
