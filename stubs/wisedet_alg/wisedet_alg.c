@@ -2,7 +2,7 @@
  * libwisedet_alg.so beside the program; every entry point returns 0 on success.
  * A frame is the caller's BGR pixels, train_width x train_height. Each sample keeps its box and a
  * THUMB x THUMB BGR thumbnail of its pixels. Detection slides a window of each positive sample's
- * size over the frame and scores likeness = 1 - (mean absolute thumbnail difference) / 64; a
+ * size over the frame and scores likeness as the normalised cross-correlation of the thumbnails; a
  * window passes when its likeness reaches 1 - sensitivity / 200 (a higher sensitivity finds more)
  * and no negative sample is at least as like it. Overlapping finds keep the likeliest.
  * Paths come as BSTR (UTF-16); backslashes are taken as separators, as on Windows. */
@@ -10,6 +10,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <math.h>
 
 #define THUMB 16
 #define TLEN (THUMB * THUMB * 3)
@@ -125,12 +126,20 @@ static void thumbnail(const uint32_t *ii, int w, int bx, int by, int bw, int bh,
     }
 }
 
+/* Normalised cross-correlation of two thumbnails, below 0 taken as 0; a flat one is like nothing. */
 static float likeness(const unsigned char *a, const unsigned char *b)
 {
-    int diff = 0;
-    for (int k = 0; k < TLEN; k++) diff += abs(a[k] - b[k]);
-    float like = 1.0f - (float)diff / TLEN / 64.0f;
-    return like > 0 ? like : 0;
+    double sa = 0, sb = 0, saa = 0, sbb = 0, sab = 0;
+    for (int k = 0; k < TLEN; k++) {
+        sa += a[k];
+        sb += b[k];
+        saa += a[k] * a[k];
+        sbb += b[k] * b[k];
+        sab += a[k] * b[k];
+    }
+    double va = saa - sa * sa / TLEN, vb = sbb - sb * sb / TLEN, cov = sab - sa * sb / TLEN;
+    if (va < 1 || vb < 1 || cov <= 0) return 0;
+    return (float)(cov / sqrt(va * vb));
 }
 
 /* color1 and color2: the palette colours nearest to most and next most thumbnail cells. */
@@ -268,7 +277,7 @@ uint64_t wisedet_alg_runDetector_ptr(wisedet_t *alg, const unsigned char *frame,
     for (int s = 0; s < alg->num_samples; s++) {
         const WISEDET_BOX_ALTER_T *p = &alg->samples[s].box;
         if (p->label != 1 || p->width > w || p->height > h) continue;
-        int step = (p->width < p->height ? p->width : p->height) / 8;
+        int step = (p->width < p->height ? p->width : p->height) / 16;
         if (step < 2) step = 2;
         for (int y = 0; y + p->height <= h; y += step)
             for (int x = 0; x + p->width <= w; x += step) {

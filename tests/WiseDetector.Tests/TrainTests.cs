@@ -14,14 +14,14 @@ using static WiseDetector.LearnAndSetupControl;
 namespace WiseDetector.Tests
 {
     /// <summary>
-    /// Frames for the detector: grey, with 64x64 objects whose top half is red and bottom half
-    /// blue, brightened by a shift (0 is the object itself).
+    /// Frames for the detector: grey, with 64x64 objects red above the split row and blue below
+    /// (32 is the object itself).
     /// </summary>
     internal static class Frames
     {
         public const int Width = 640, Height = 360;
 
-        public static byte[] Make(params (int x, int y, int shift)[] objects)
+        public static byte[] Make(params (int x, int y, int split)[] objects)
         {
             byte[] frame = Enumerable.Repeat((byte)128, Width * Height * 3).ToArray();
             foreach (var o in objects)
@@ -30,10 +30,10 @@ namespace WiseDetector.Tests
                 {
                     for (int x = 0; x < 64; x++)
                     {
-                        byte[] bgr = y < 32 ? new byte[] { 30, 30, 200 } : new byte[] { 200, 40, 30 };
+                        byte[] bgr = y < o.split ? new byte[] { 30, 30, 200 } : new byte[] { 200, 40, 30 };
                         for (int c = 0; c < 3; c++)
                         {
-                            frame[((o.y + y) * Width + o.x + x) * 3 + c] = (byte)(bgr[c] + o.shift);
+                            frame[((o.y + y) * Width + o.x + x) * 3 + c] = bgr[c];
                         }
                     }
                 }
@@ -82,7 +82,7 @@ namespace WiseDetector.Tests
             string dir = Path.Combine(Path.GetTempPath(), "wisedet_model");
             Directory.CreateDirectory(dir);
             IntPtr alg = NewDetector();
-            Frames.Train(alg, Frames.Make((64, 64, 0)), Frames.Box(64, 64, 1), Frames.Box(320, 200, -1));
+            Frames.Train(alg, Frames.Make((64, 64, 32)), Frames.Box(64, 64, 1), Frames.Box(320, 200, -1));
             // The program hands Windows paths over: backslashes separate folders.
             Assert.Equal(0UL, wisedet_alg_exportModel_bstr(alg, dir + "\\good.bin"));
             byte[] good = File.ReadAllBytes(Path.Combine(dir, "good.bin"));
@@ -113,40 +113,54 @@ namespace WiseDetector.Tests
         public void HigherSensitivityFindsMoreAndWhatLooksNegativeIsDropped()
         {
             IntPtr alg = NewDetector();
-            Frames.Train(alg, Frames.Make((64, 64, 0)), Frames.Box(64, 64, 1));
-            // The object itself and a copy 20 levels brighter (likeness 0.69).
-            byte[] frame = Frames.Make((128, 64, 0), (384, 192, 20));
+            Frames.Train(alg, Frames.Make((64, 64, 32)), Frames.Box(64, 64, 1));
+            // The object itself and one split lower (likeness 0.77).
+            byte[] frame = Frames.Make((128, 64, 32), (384, 160, 56));
 
             Assert.Single(Detect(alg, frame, 1));
             Assert.Single(Detect(alg, frame, 40));
-            List<WISEDET_BOX_ALTER_T> found = Detect(alg, frame, 100);
-            Assert.Equal(new[] { (128, 64), (384, 192) }, found.Select(b => (b.x, b.y)));
+            List<WISEDET_BOX_ALTER_T> found = Detect(alg, frame, 70);
+            Assert.Equal(new[] { (128, 64), (384, 184) }, found.Select(b => (b.x, b.y)));
             Assert.True(found[0].conf > found[1].conf);
             // Red top half first, blue next, as indexes of the nine palette colours.
             Assert.Equal((3, 7), (found[0].color1, found[0].color2));
 
-            Frames.Train(alg, frame, Frames.Box(384, 192, -1));
-            Assert.Single(Detect(alg, frame, 100));
+            Frames.Train(alg, frame, Frames.Box(384, 184, -1));
+            Assert.Single(Detect(alg, frame, 70));
         }
     }
 
     [Collection("Program")]
-    public class TrainTests
+    public class TrainTests : IDisposable
     {
         private readonly ProgramFixture fx;
+        private readonly string status;
+        private string dir;
 
         public TrainTests(ProgramFixture fx)
         {
             this.fx = fx;
+            status = fx.Run(() => fx.Get<Label>("connectStatusLabel").Text);
+        }
+
+        /// <summary>
+        /// Back to live video with a fresh detector, the status text as it was, the object gone.
+        /// </summary>
+        public void Dispose()
+        {
+            fx.Set("pic2Playing", true);
+            fx.Call("InitWiseDetector");
+            fx.Run(() => fx.Get<Label>("connectStatusLabel").Text = status);
+            Directory.Delete(dir, true);
         }
 
         /// <summary>
         /// A selected object with an empty json, a fresh detector and a snapshot "0000" of the
         /// frame on screen, as after Snapshot.
         /// </summary>
-        private string Snapshot(string name, byte[] frame)
+        private void Snapshot(string name, byte[] frame)
         {
-            string dir = Path.Combine(fx.Get<string>("objectDirPath"), name);
+            dir = Path.Combine(fx.Get<string>("objectDirPath"), name);
             if (Directory.Exists(dir))
             {
                 Directory.Delete(dir, true);
@@ -162,19 +176,18 @@ namespace WiseDetector.Tests
             fx.Set("cvImg", mat);
             fx.Set("CapImageName", "0000");
             fx.Set("pic2Playing", false);
-            return dir;
         }
 
         private static AOIObject Box(int x, int y, int status) => new AOIObject(new Rectangle(x, y, 64, 64), false, ShapeType.RECTANGLE, status, -1, -1);
 
-        private LearnData Json(string dir) => JsonConvert.DeserializeObject<LearnData>(File.ReadAllText(Path.Combine(dir, Path.GetFileName(dir) + ".json")));
+        private LearnData Json() => JsonConvert.DeserializeObject<LearnData>(File.ReadAllText(Path.Combine(dir, Path.GetFileName(dir) + ".json")));
 
         private int Detections() => fx.Get<List<AOIObject>>("AOIList").Count;
 
         [Fact]
         public void LearnTrainsListsSavesAndComesBackOnSelection()
         {
-            string dir = Snapshot("Train7", Frames.Make((64, 64, 0), (256, 64, 0)));
+            Snapshot("Train7", Frames.Make((64, 64, 32), (256, 64, 32)));
             fx.Set("AOIList", new List<AOIObject> { Box(64, 64, 1), Box(256, 64, 1), Box(448, 200, -1) });
             fx.Call("Learn_Click", null, EventArgs.Empty);
 
@@ -182,7 +195,7 @@ namespace WiseDetector.Tests
             Assert.Equal("Samples : 2", fx.Get<Label>("label_pos_count").Text);
             Assert.Equal(2, fx.Run(() => fx.Get<ListView>("lvPositive").Items.Count));
             Assert.Equal(new[] { ("0000", new Rectangle(64, 64, 64, 64)), ("0000", new Rectangle(256, 64, 64, 64)) },
-                Json(dir).ModelDatas.Select(m => (m.SeletImage.Name, m.SeletImage.Crop)));
+                Json().ModelDatas.Select(m => (m.SeletImage.Name, m.SeletImage.Crop)));
             IntPtr alg = fx.Get<IntPtr>("_pAlg");
             Assert.Equal(0UL, wisedet_alg_checkModelValidation_bstr(alg, Path.Combine(dir, "Train7.bin")));
 
@@ -196,33 +209,33 @@ namespace WiseDetector.Tests
         [Fact]
         public void SensitivityAndColoursChangeTheDetections()
         {
-            string dir = Snapshot("Detect7", Frames.Make((128, 64, 0), (384, 192, 20)));
-            Frames.Train(fx.Get<IntPtr>("_pAlg"), Frames.Make((64, 64, 0)), Frames.Box(64, 64, 1));
+            Snapshot("Detect7", Frames.Make((128, 64, 32), (384, 160, 56)));
+            Frames.Train(fx.Get<IntPtr>("_pAlg"), Frames.Make((64, 64, 32)), Frames.Box(64, 64, 1));
             TrackBar trackBar = fx.Get<TrackBar>("trackBar_Sensitivity");
 
             fx.Run(() => trackBar.Value = 1);
             fx.Call("trackBar_Sensitivity_Scroll", null, EventArgs.Empty);
             Assert.Equal(1, Detections());
-            fx.Run(() => trackBar.Value = 100);
+            fx.Run(() => trackBar.Value = 70);
             fx.Call("trackBar_Sensitivity_Scroll", null, EventArgs.Empty);
             Assert.Equal(2, Detections());
-            Assert.Equal(100, Json(dir).Sensitivity);
+            Assert.Equal(70, Json().Sensitivity);
 
-            // The objects are red and blue: choosing green hides them, adding blue shows them.
+            // Red and blue, red and grey: choosing green hides both, adding blue shows the first.
             Control.ControlCollection colours = fx.Get<TableLayoutPanel>("tableLayoutPanel1").Controls;
             fx.Call("tableLayoutPanel_Color_Click", colours[6], EventArgs.Empty);
             Assert.Equal(0, Detections());
             fx.Call("tableLayoutPanel_Color_Click", colours[7], EventArgs.Empty);
-            Assert.Equal(2, Detections());
+            Assert.Equal(1, Detections());
         }
 
         [Fact]
         public async System.Threading.Tasks.Task ResetDeletesAllLearningData()
         {
-            string dir = Snapshot("Reset7", Frames.Make((64, 64, 0)));
+            Snapshot("Reset7", Frames.Make((64, 64, 32)));
             File.Copy(Path.Combine(dir, "0000.bmp"), Path.Combine(dir, "0001.bmp"));
             fx.Set("CapImageName", "0001");
-            Frames.Train(fx.Get<IntPtr>("_pAlg"), Frames.Make((64, 64, 0)), Frames.Box(64, 64, 1));
+            Frames.Train(fx.Get<IntPtr>("_pAlg"), Frames.Make((64, 64, 32)), Frames.Box(64, 64, 1));
             LearnData data = new LearnData();
             data.ModelDatas.Add(new ModelData { SeletImage = new SelectImage { Name = "0000", Crop = new Rectangle(64, 64, 64, 64) } });
             File.WriteAllText(Path.Combine(dir, "Reset7.json"), JsonConvert.SerializeObject(data));
@@ -231,7 +244,7 @@ namespace WiseDetector.Tests
             fx.Call("button8_Click", null, EventArgs.Empty);
             await answer;
 
-            Assert.Empty(Json(dir).ModelDatas);
+            Assert.Empty(Json().ModelDatas);
             Assert.Equal(new[] { "0001.bmp" }, Directory.GetFiles(dir, "*.bmp").Select(Path.GetFileName));
             Assert.Equal("Samples : 0", fx.Get<Label>("label_pos_count").Text);
             Assert.Equal(0UL, wisedet_alg_checkModelValidation_bstr(fx.Get<IntPtr>("_pAlg"), Path.Combine(dir, "Reset7.bin")));
