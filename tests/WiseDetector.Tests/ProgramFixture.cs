@@ -79,7 +79,7 @@ namespace WiseDetector.Tests
                 WaitFor(() => (box = Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => !before.Contains(f) && f.Visible))) != null);
                 return Run(() =>
                 {
-                    string text = string.Join("\n", new[] { box.Text }.Concat(box.Controls.Cast<System.Windows.Forms.Control>().Select(c => c.Text)));
+                    string text = string.Join("\n", new[] { box.Text, box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(box) as string }.Concat(box.Controls.Cast<System.Windows.Forms.Control>().Select(c => c.Text)));
                     box.DialogResult = answer;
                     box.Close();
                     return text;
