@@ -727,7 +727,8 @@ namespace WiseDetector
             }
             else
             {
-                foreach (var dirs in objectInfo.GetDirectories())
+                // Sorted by name, as Windows lists folders; Mono gives them in disk order.
+                foreach (var dirs in objectInfo.GetDirectories().OrderBy(d => d.Name, StringComparer.OrdinalIgnoreCase))
                 {
                     ListViewItem lvi = new ListViewItem();
                     lvi.SubItems.Add((lvObj.Items.Count + 1).ToString() ?? "");
