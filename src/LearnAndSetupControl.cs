@@ -574,7 +574,9 @@ namespace WiseDetector
                     if (isFirstRect)
                     {
                     }
-                    else
+                    // SetButtonLayout focuses the image: not while a name is edited in the list,
+                    // or the edit box loses the focus and closes on the next frame.
+                    else if (!textBox1.Visible)
                     {
                         SetButtonLayout();
                         // Zoom-to-fit runs once, on the first frame that is within 3 of the

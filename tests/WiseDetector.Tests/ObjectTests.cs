@@ -192,6 +192,9 @@ namespace WiseDetector.Tests
                 return item.SubItems[2].Bounds;
             });
             fx.Call("lvObj_MouseDoubleClick", List, new MouseEventArgs(MouseButtons.Left, 2, cell.X + 4, cell.Y + 4, 0));
+            // Live frames arrive meanwhile; the edit box keeps the focus.
+            System.Threading.Thread.Sleep(1000);
+            Assert.True(fx.Run(() => fx.Get<TextBox>("textBox1").Focused));
             fx.Run(() => fx.Get<TextBox>("textBox1").Text = newName);
             fx.Call("textBox1_Leave", null, EventArgs.Empty);
         }
@@ -215,6 +218,7 @@ namespace WiseDetector.Tests
         [Fact]
         public void RenameMovesTheFolderAndItsFiles()
         {
+            ProgramFixture.WaitFor(() => fx.Get<object>("oscar") != null, 60000);
             Make("{}", "RenFrom");
             File.WriteAllText(Path.Combine(Dir("RenFrom"), "RenFrom.bin"), "model");
             Remove("Ren_to(1)");
