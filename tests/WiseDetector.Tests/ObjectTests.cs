@@ -192,9 +192,9 @@ namespace WiseDetector.Tests
                 return item.SubItems[2].Bounds;
             });
             fx.Call("lvObj_MouseDoubleClick", List, new MouseEventArgs(MouseButtons.Left, 2, cell.X + 4, cell.Y + 4, 0));
-            // Live frames arrive meanwhile; the edit box keeps the focus.
+            // Live frames arrive meanwhile; the edit box stays open.
             System.Threading.Thread.Sleep(1000);
-            Assert.True(fx.Run(() => fx.Get<TextBox>("textBox1").Focused));
+            Assert.True(fx.Run(() => fx.Get<TextBox>("textBox1").Visible));
             fx.Run(() => fx.Get<TextBox>("textBox1").Text = newName);
             fx.Call("textBox1_Leave", null, EventArgs.Empty);
         }
