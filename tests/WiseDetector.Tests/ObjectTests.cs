@@ -218,7 +218,7 @@ namespace WiseDetector.Tests
         [Fact]
         public void RenameMovesTheFolderAndItsFiles()
         {
-            ProgramFixture.WaitFor(() => fx.Get<object>("oscar") != null, 60000);
+            ProgramFixture.WaitFor(() => fx.Run(() => fx.Get<Cyotek.Windows.Forms.ImageBox>("pictureBox1").Image) != null, 60000);
             Make("{}", "RenFrom");
             File.WriteAllText(Path.Combine(Dir("RenFrom"), "RenFrom.bin"), "model");
             Remove("Ren_to(1)");
