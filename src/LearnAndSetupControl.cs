@@ -574,11 +574,14 @@ namespace WiseDetector
                     if (isFirstRect)
                     {
                     }
-                    // SetButtonLayout focuses the image: not while a name is edited in the list,
-                    // or the edit box loses the focus and closes on the next frame.
-                    else if (!textBox1.Visible)
+                    else
                     {
-                        SetButtonLayout();
+                        // SetButtonLayout focuses the image: a frame leaves the focus in the
+                        // object list, its name edit box or the sensitivity where the user put it.
+                        if (!splitContainer2.Panel2.ContainsFocus)
+                        {
+                            SetButtonLayout();
+                        }
                         // Zoom-to-fit runs once, on the first frame that is within 3 of the
                         // stream's frame number. The frame number -1 is excluded.
                         if (needKeyFrame)
