@@ -104,8 +104,9 @@ namespace WiseDetector
                 return;
             }
 
+            bool wasSelected = item.Selected;
             string selectObject = null;
-            if (lvObj.SelectedItems.Count > 0 && lvObj.SelectedItems[0] != item)
+            if (lvObj.SelectedItems.Count > 0 && !wasSelected)
             {
                 selectObject = lvObj.SelectedItems[0].SubItems[2].Text;
             }
@@ -121,6 +122,12 @@ namespace WiseDetector
                 Trace.WriteLine(ex);
             }
             GetObjectInDirectory(selectObject);
+            // Mono's Items.Clear raises no selection change, so the screen would keep showing the
+            // deleted object.
+            if (wasSelected)
+            {
+                lvObj_SelectedIndexChanged(lvObj, EventArgs.Empty);
+            }
         }
     }
 }

@@ -160,6 +160,7 @@ namespace WiseDetector.Tests
         [Fact]
         public void DeleteAsksThenRemovesTheObject()
         {
+            ProgramFixture.WaitFor(() => fx.Get<object>("oscar") != null, 60000);
             Make(null, "DelKey", "DelButton");
             Task<string> no = fx.AnswerNextDialog(DialogResult.No);
             fx.Call("lvObj_KeyDown", List, new KeyEventArgs(Keys.Delete));
@@ -170,6 +171,7 @@ namespace WiseDetector.Tests
             fx.Call("lvObj_KeyDown", List, new KeyEventArgs(Keys.Delete));
             yes.Wait();
             Assert.False(Directory.Exists(Dir("DelKey")));
+            Assert.Equal("Detect", fx.Run(() => fx.Get<Label>("label_pos").Text));
 
             Button button = fx.Run(() => (Button)List.GetEmbeddedControl(3, Array.IndexOf(Names(), "DelButton")));
             yes = fx.AnswerNextDialog(DialogResult.Yes);
