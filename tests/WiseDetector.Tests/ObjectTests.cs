@@ -183,12 +183,14 @@ namespace WiseDetector.Tests
         }
 
         /// <summary>
-        /// Double-clicks the object's name cell and leaves the edit box with the new name.
+        /// Double-clicks the object's name cell, types the new name and presses Enter, which hides
+        /// the edit box and so leaves it.
         /// </summary>
         private void Rename(string name, string newName)
         {
             Rectangle cell = fx.Run(() =>
             {
+                fx.Form.Activate();
                 ListViewItem item = List.Items.Cast<ListViewItem>().First(i => i.SubItems[2].Text == name);
                 item.EnsureVisible();
                 return item.SubItems[2].Bounds;
@@ -196,9 +198,10 @@ namespace WiseDetector.Tests
             fx.Call("lvObj_MouseDoubleClick", List, new MouseEventArgs(MouseButtons.Left, 2, cell.X + 4, cell.Y + 4, 0));
             // Live frames arrive meanwhile; the edit box stays open.
             System.Threading.Thread.Sleep(1000);
-            Assert.True(fx.Run(() => fx.Get<TextBox>("textBox1").Visible));
-            fx.Run(() => fx.Get<TextBox>("textBox1").Text = newName);
-            fx.Call("textBox1_Leave", null, EventArgs.Empty);
+            TextBox box = fx.Get<TextBox>("textBox1");
+            Assert.True(fx.Run(() => box.Visible && box.Focused));
+            fx.Run(() => box.Text = newName);
+            fx.Call("textBox1_KeyDown", box, new KeyEventArgs(Keys.Enter));
         }
 
         [Theory]
