@@ -183,8 +183,8 @@ namespace WiseDetector.Tests
         }
 
         /// <summary>
-        /// Double-clicks the object's name cell, types the new name and presses Enter, which hides
-        /// the edit box and so leaves it.
+        /// Double-clicks the object's name cell, types the new name and leaves the edit box for the
+        /// list.
         /// </summary>
         private void Rename(string name, string newName)
         {
@@ -201,7 +201,7 @@ namespace WiseDetector.Tests
             TextBox box = fx.Get<TextBox>("textBox1");
             Assert.True(fx.Run(() => box.Visible && box.Focused));
             fx.Run(() => box.Text = newName);
-            fx.Call("textBox1_KeyDown", box, new KeyEventArgs(Keys.Enter));
+            fx.Run(() => List.Focus());
         }
 
         [Theory]
