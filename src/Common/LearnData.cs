@@ -1,20 +1,17 @@
 using System.Collections.Generic;
 using System.Drawing;
-using Newtonsoft.Json;
 
 namespace WiseDetector.Common
 {
     /// <summary>
     /// An object's settings and training entries, kept as &lt;obj&gt;/&lt;obj&gt;.json. Colours
     /// and crops are written through their type converters ("Red", "" for Color.Empty,
-    /// "x, y, w, h"); a null list in a file is skipped, so the lists are never null after a load.
+    /// "x, y, w, h"); a list the file leaves out stays an empty list after a load.
     /// </summary>
     public class LearnData
     {
         public int Sensitivity { get; set; } = 80;
-        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
         public List<Color> Color { get; set; } = new List<Color>();
-        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
         public List<ModelData> ModelDatas { get; set; } = new List<ModelData>();
     }
 

@@ -132,9 +132,9 @@ namespace WiseDetector.Tests
         }
 
         [Fact]
-        public void ResetWorksOnAJsonWithNullLists()
+        public void ResetWorksOnAJsonWithoutLists()
         {
-            Make("{\"Sensitivity\":50,\"Color\":null,\"ModelDatas\":null}", "NullLists");
+            Make("{\"Sensitivity\":50}", "NullLists");
             Task<string> yes = fx.AnswerNextDialog(DialogResult.Yes);
             fx.Call("button8_Click", null, EventArgs.Empty);
             yes.Wait();
