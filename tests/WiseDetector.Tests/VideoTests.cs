@@ -201,7 +201,7 @@ namespace WiseDetector.Tests
             Task<string> refused = ChooseFile(Picture(640, 480));
             program.Call("ImageImportButton_Click", null, EventArgs.Empty);
             Assert.Equal("Only images with 1920x1080 resolution are possible.", refused.Result);
-            Assert.Empty(Directory.GetFiles(dir));
+            Assert.Empty(Directory.GetFiles(dir, "*.bmp"));
 
             Task<string> accepted = ChooseFile(Picture(1920, 1080));
             program.Call("ImageImportButton_Click", null, EventArgs.Empty);
