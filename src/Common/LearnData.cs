@@ -4,7 +4,9 @@ using System.Drawing;
 namespace WiseDetector.Common
 {
     /// <summary>
-    /// An object's settings and training entries, kept as &lt;obj&gt;/&lt;obj&gt;.json.
+    /// An object's settings and training entries, kept as &lt;obj&gt;/&lt;obj&gt;.json. Colours
+    /// and crops are written through their type converters ("Red", "" for Color.Empty,
+    /// "x, y, w, h"); a list the file leaves out stays an empty list after a load.
     /// </summary>
     public class LearnData
     {
