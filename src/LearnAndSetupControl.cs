@@ -574,7 +574,12 @@ namespace WiseDetector
                     }
                     else
                     {
-                        SetButtonLayout();
+                        // SetButtonLayout focuses the image: a frame leaves the focus in the
+                        // object list, its name edit box or the sensitivity where the user put it.
+                        if (!splitContainer2.Panel2.ContainsFocus)
+                        {
+                            SetButtonLayout();
+                        }
                         // Zoom-to-fit runs once, on the first frame that is within 3 of the
                         // stream's frame number. The frame number -1 is excluded.
                         if (needKeyFrame)
