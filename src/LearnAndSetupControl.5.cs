@@ -174,7 +174,7 @@ namespace WiseDetector
             {
                 try
                 {
-                    image = Image.FromFile(openFileDialog.FileName);
+                    image = Image.FromFile(openFileDialog.FileName.Replace('\\', Path.DirectorySeparatorChar));
                     // If no resolution is known yet, imports are held to 1920x1080.
                     if (resolution_width == 0 && resolution_height == 0)
                     {

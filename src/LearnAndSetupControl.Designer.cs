@@ -48,7 +48,6 @@ namespace WiseDetector
             this.Learn = NewButton("Train", 808, this.Learn_Click);
             this.buttonReset = NewButton("Reset", 908, this.button8_Click);
             this.Learn.Visible = this.buttonReset.Visible = true;
-            this.button_nega_draw.Visible = this.btn_AllInvert.Visible = true;
             this.Learn.Enabled = this.buttonReset.Enabled = false;
 
             this.pictureBox1 = new ImageBoxEx { Dock = DockStyle.Fill, BackColor = Color.Black };

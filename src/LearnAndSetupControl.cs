@@ -726,6 +726,7 @@ namespace WiseDetector
                 btn_Drawing.Visible = false;
                 btn_Delete.Visible = true;
                 btn_AllDelete.Visible = true;
+                btn_AllInvert.Visible = button_nega_draw.Visible = true;
                 Learn.Enabled = true;
                 buttonReset.Enabled = true;
                 isSnapshotUse = false;
