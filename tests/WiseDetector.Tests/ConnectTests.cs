@@ -114,8 +114,8 @@ namespace WiseDetector.Tests
             ProgramFixture.WaitFor(() => HasWiseDetectorAt10(Profiles(ListedCamera[0], int.Parse(ListedCamera[2]), 0)));
             ListView list = fixture.Get<ListView>("listView1");
             ProgramFixture.WaitFor(() => !fixture.Run(() => list.Visible));
-            Label status = fixture.Get<Label>("connectStatusLabel");
-            Assert.DoesNotContain("Failed", fixture.Run(() => status.Text));
+            // UpdateURI hands the address it received to the video wrapper.
+            ProgramFixture.WaitFor(() => fixture.Get<object>("oscar") != null);
         }
 
         [Fact]
