@@ -33,12 +33,7 @@ namespace WiseDetector
         /// </summary>
         private void ReadJsonData(string selectDir)
         {
-            objectLearnData = new LearnData();
-            string jsonPath = Path.Combine(objectDirPath, selectDir, selectDir + ".json");
-            if (File.Exists(jsonPath))
-            {
-                JsonConvert.PopulateObject(File.ReadAllText(jsonPath), objectLearnData);
-            }
+            ReadLearnData(selectDir);
 
             trackBar_Sensitivity.Value = objectLearnData.Sensitivity;
             val_Sensitivity.Text = objectLearnData.Sensitivity.ToString();

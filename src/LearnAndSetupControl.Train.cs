@@ -125,12 +125,17 @@ namespace WiseDetector
         }
 
         /// <summary>
-        /// Takes the object's json as it is on disk, e.g. after a reset emptied it.
+        /// Takes the object's json as it is on disk, e.g. after a reset emptied it (the defaults
+        /// when it has none).
         /// </summary>
         private void ReadLearnData(string selectDir)
         {
             objectLearnData = new LearnData();
-            JsonConvert.PopulateObject(File.ReadAllText(Path.Combine(objectDirPath, selectDir, selectDir + ".json")), objectLearnData);
+            string jsonPath = Path.Combine(objectDirPath, selectDir, selectDir + ".json");
+            if (File.Exists(jsonPath))
+            {
+                JsonConvert.PopulateObject(File.ReadAllText(jsonPath), objectLearnData);
+            }
         }
 
         /// <summary>
