@@ -500,12 +500,13 @@ namespace WiseDetector
             switch (e.KeyCode)
             {
                 case Keys.Enter:
-                    // Enter and Escape only hide the box; the commit or cancel happens in
-                    // textBox1_Leave, which the hide triggers. _cancelEdit tells it which.
-                    e.Handled = true; _cancelEdit = false; textBox1.Hide();
+                    // Enter and Escape only move the focus to the list; the commit or cancel
+                    // happens in textBox1_Leave, which that triggers and which hides the box.
+                    // _cancelEdit tells it which.
+                    e.Handled = true; _cancelEdit = false; lvObj.Focus();
                     break;
                 case Keys.Escape:
-                    e.Handled = true; _cancelEdit = true; textBox1.Hide();
+                    e.Handled = true; _cancelEdit = true; lvObj.Focus();
                     break;
             }
         }

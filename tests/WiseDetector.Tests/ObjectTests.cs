@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ListViewEmbeddedControls;
@@ -183,8 +184,8 @@ namespace WiseDetector.Tests
         }
 
         /// <summary>
-        /// Double-clicks the object's name cell, types the new name and leaves the edit box for the
-        /// list.
+        /// Double-clicks the object's name cell, types the new name and presses Enter in the edit
+        /// box (Mono's SendKeys reaches no window under Xvfb, so the key goes to the box itself).
         /// </summary>
         private void Rename(string name, string newName)
         {
@@ -201,7 +202,7 @@ namespace WiseDetector.Tests
             TextBox box = fx.Get<TextBox>("textBox1");
             Assert.True(fx.Run(() => box.Visible && box.Focused));
             fx.Run(() => box.Text = newName);
-            fx.Run(() => List.Focus());
+            fx.Run(() => typeof(System.Windows.Forms.Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter) }));
         }
 
         [Theory]
