@@ -7,29 +7,27 @@ namespace WiseDetector
 {
     /// <summary>
     /// Texts of the screen in the chosen language. The code's own English text is the key; the
-    /// Korean texts are read once from Korean.txt beside the program (key, tab, text per line).
+    /// texts of each language are read once from its file beside the program (key, tab, text per
+    /// line): Korean.txt, and English.txt for the keys that are not English text themselves.
     /// </summary>
     public static class MultilingualOperation
     {
         public static string Language = "English";
 
-        private static Dictionary<string, string> korean;
+        private static readonly Dictionary<string, Dictionary<string, string>> texts = new Dictionary<string, Dictionary<string, string>>();
 
         public static string GetTransText(string key)
         {
-            if (Language != "Korean")
+            string language = Language == "Korean" ? "Korean" : "English";
+            if (!texts.ContainsKey(language))
             {
-                return key;
-            }
-            if (korean == null)
-            {
-                korean = File.ReadAllLines(Path.Combine(Application.StartupPath, "Korean.txt"))
+                texts[language] = File.ReadAllLines(Path.Combine(Application.StartupPath, language + ".txt"))
                     .Select(line => line.Split('\t'))
                     .Where(parts => parts.Length == 2)
                     .ToDictionary(parts => parts[0], parts => parts[1]);
             }
             string text;
-            return korean.TryGetValue(key, out text) ? text : key;
+            return texts[language].TryGetValue(key, out text) ? text : key;
         }
     }
 }

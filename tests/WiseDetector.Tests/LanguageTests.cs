@@ -158,11 +158,13 @@ namespace WiseDetector.Tests
                 program.Run(() => radio[1].PerformClick());
                 Assert.Equal("새 객체", program.Get<Button>("button_new").Text);
                 Assert.Equal("감도", program.Get<Label>("label1").Text);
+                Assert.Equal("번호", program.Run(() => program.Get<ListView>("lvObj").Columns[1].Text));
                 Assert.True(program.Get<Panel>("panel_sen").Visible);
                 Assert.Equal("Korean", LanguageTests.Load(out _).UserLanguage);
 
                 program.Run(() => radio[0].PerformClick());
                 Assert.Equal("New Object", program.Get<Button>("button_new").Text);
+                Assert.Equal("No", program.Run(() => program.Get<ListView>("lvObj").Columns[1].Text));
                 Assert.Equal("English", LanguageTests.Load(out _).UserLanguage);
 
                 program.Run(() =>
