@@ -66,18 +66,12 @@ namespace WiseDetector.Common
 
             refDevice.Network.MacAddress = macAddr;
 
-            try
+            // The list is read and written only under the lock, and a device is put in it only
+            // once its credentials, address and ports are set.
+            lock (Lockcker)
             {
-                if (_deviceList.ContainsKey(refDevice.Network.MacAddress)
-                    && !_deviceList[refDevice.Network.MacAddress].Network.IPAddress.Equals(refDevice.Network.IPAddress))
+                try
                 {
-                    _deviceList[refDevice.Network.MacAddress] = refDevice;
-                }
-
-                lock (Lockcker)
-                {
-                    _deviceList.Add(refDevice.Network.MacAddress, refDevice);
-
                     refDevice.UserId = id;
                     refDevice.Password = pw;
                     refDevice.Network.IPAddress = ip;
@@ -85,18 +79,26 @@ namespace WiseDetector.Common
                     refDevice.Network.Https = Convert.ToInt32(httpsPort);
                     refDevice.Network.Rtsp = Convert.ToInt32(rtsp);
                     refDevice.Network.IsHttps = isHttps;
+
+                    if (_deviceList.ContainsKey(refDevice.Network.MacAddress)
+                        && !_deviceList[refDevice.Network.MacAddress].Network.IPAddress.Equals(refDevice.Network.IPAddress))
+                    {
+                        _deviceList[refDevice.Network.MacAddress] = refDevice;
+                    }
+
+                    _deviceList.Add(refDevice.Network.MacAddress, refDevice);
+                    return FuncResult.Success;
                 }
-                return FuncResult.Success;
-            }
-            catch (ArgumentNullException exp)
-            {
-                Trace.WriteLine(exp);
-                return FuncResult.InvalidArgument;
-            }
-            catch (ArgumentException exp)
-            {
-                _deviceList[refDevice.Network.MacAddress] = refDevice;
-                return FuncResult.AlreadyExist;
+                catch (ArgumentNullException exp)
+                {
+                    Trace.WriteLine(exp);
+                    return FuncResult.InvalidArgument;
+                }
+                catch (ArgumentException exp)
+                {
+                    _deviceList[refDevice.Network.MacAddress] = refDevice;
+                    return FuncResult.AlreadyExist;
+                }
             }
         }
         
@@ -113,23 +115,26 @@ namespace WiseDetector.Common
         public FuncResult GetDevice(string key, out FensafenDevice outDevice)
         {
            
-            try
+            lock (Lockcker)
             {
-                if (_deviceList.TryGetValue(key, out outDevice))
+                try
                 {
-                    return FuncResult.Success;
-                }
-                else
-                {
+                    if (_deviceList.TryGetValue(key, out outDevice))
+                    {
+                        return FuncResult.Success;
+                    }
+                    else
+                    {
                     
-                    return FuncResult.DeviceNotFound;
+                        return FuncResult.DeviceNotFound;
+                    }
                 }
-            }
-            catch (ArgumentNullException exp)
-            {
-                Trace.WriteLine(exp);
-                outDevice = null;
-                return FuncResult.InvalidArgument;
+                catch (ArgumentNullException exp)
+                {
+                    Trace.WriteLine(exp);
+                    outDevice = null;
+                    return FuncResult.InvalidArgument;
+                }
             }
         }
         /// <summary>
