@@ -357,11 +357,11 @@ namespace WiseDetector
             foreach (var item in deviceList)
             {                
                 string[] devicedata = item.Split(',');
-                // A line with any field count other than seven ends the whole load, so devices on
-                // later lines are never added.
+                // A line with any field count other than seven is skipped; devices on later lines
+                // are still added.
                 if (devicedata.Length != 7)
                 {
-                    return;
+                    continue;
                 }
                 ListViewItem newItem = new ListViewItem(devicedata[0]);
                 newItem.SubItems.Add(devicedata[1]);
@@ -539,6 +539,7 @@ namespace WiseDetector
             catch (Exception ex)
             {
                 Trace.WriteLine(ex);
+                connectStatusLabel.Invoke(new MethodInvoker(() => { SetConnectStatusLabel(connectionFailMsg); }));
             }
             if (listView1.InvokeRequired)
             {

@@ -181,7 +181,7 @@ namespace WiseDetector.Tests
         }
 
         [Fact]
-        public void MalformedListLineEndsTheLoad()
+        public void MalformedListLineIsSkipped()
         {
             List<string> lines = Program.deviceInfoTxt;
             ListView list = fixture.Get<ListView>("listView1");
@@ -190,14 +190,14 @@ namespace WiseDetector.Tests
             try
             {
                 fixture.Call("ReadFile");
-                Assert.Equal(count + 1, fixture.Run(() => list.Items.Count));
+                Assert.Equal(count + 2, fixture.Run(() => list.Items.Count));
                 Assert.Equal("AA:00:00:00:03:04", fixture.Run(() => list.Items[count].SubItems[6].Text));
-                Assert.NotEqual(FuncResult.Success, DeviceManagerSingleton.Instance.GetDevice("AA:00:00:00:03:05", out _));
+                Assert.Equal(FuncResult.Success, DeviceManagerSingleton.Instance.GetDevice("AA:00:00:00:03:05", out _));
             }
             finally
             {
                 Program.deviceInfoTxt = lines;
-                fixture.Run(() => list.Items.RemoveAt(count));
+                fixture.Run(() => { list.Items.RemoveAt(count + 1); list.Items.RemoveAt(count); });
             }
         }
     }
