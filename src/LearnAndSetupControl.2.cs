@@ -524,10 +524,10 @@ namespace WiseDetector
 
             foreach (ListViewItem item in lvObj.Items)
             {
-                // The duplicate check runs even on cancel or when the name is unchanged, but it
-                // skips the row being edited.
+                // The duplicate check runs even when the name is unchanged, but not on cancel, and
+                // it skips the row being edited.
                 if (item.SubItems[2].Text.ToLower() == textBox1.Text.Trim().ToLower()
-                    && curItem.Index != item.Index)
+                    && curItem.Index != item.Index && !_cancelEdit)
                 {
                     MessageBox.Show(MultilingualOperation.GetTransText("The same file name exists."), "", 
                         MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -614,8 +614,8 @@ namespace WiseDetector
                 }
 
                 // Inner files are renamed first, while still in the old folder; the folder move
-                // then carries them. If the folder move fails, the list shows the new name and the
-                // files are renamed, but the folder keeps the old name.
+                // then carries them. If the folder move fails, the files and the list go back to
+                // the old name and the error is shown.
                 FileInfo preBinFile = new FileInfo(Path.Combine(objectDirPath,
                         curSbItem.Text, String.Format("{0}.bin", curSbItem.Text)));
                 FileInfo preJsonFile = new FileInfo(Path.Combine(objectDirPath, 
@@ -632,6 +632,7 @@ namespace WiseDetector
                         String.Format("{0}.bin", textBox1.Text)));
                 }
 
+                string preName = curSbItem.Text;
                 curSbItem.Text = textBox1.Text;
 
                 try
@@ -644,6 +645,10 @@ namespace WiseDetector
                 catch (Exception ex)
                 {
                     Trace.WriteLine(ex);
+                    if (preJsonFile.Exists) preJsonFile.MoveTo(Path.Combine(objectDirPath, preName, String.Format("{0}.json", preName)));
+                    if (preBinFile.Exists) preBinFile.MoveTo(Path.Combine(objectDirPath, preName, String.Format("{0}.bin", preName)));
+                    curSbItem.Text = preName;
+                    MessageBox.Show(ex.Message, MultilingualOperation.GetTransText("Alert"), MessageBoxButtons.OK);
                 }
             }
 

@@ -237,6 +237,23 @@ namespace WiseDetector.Tests
         }
 
         [Fact]
+        public void RenameOntoAFolderOutsideTheListKeepsTheOldName()
+        {
+            Make("{}", "RenKeep");
+            File.WriteAllText(Path.Combine(Dir("RenKeep"), "RenKeep.bin"), "model");
+            Remove("RenTaken");
+            Directory.CreateDirectory(Dir("RenTaken"));
+            File.WriteAllText(Path.Combine(Dir("RenTaken"), "other.txt"), "");
+            Task<string> box = fx.AnswerNextDialog(DialogResult.OK);
+            Rename("RenKeep", "RenTaken");
+
+            Assert.Contains("Alert", box.Result);
+            Assert.Equal(new[] { "RenKeep.bin", "RenKeep.json" }, Directory.GetFiles(Dir("RenKeep")).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.Contains("RenKeep", Names());
+            Assert.DoesNotContain("RenTaken", Names());
+        }
+
+        [Fact]
         public void SavedDatLoadsUnderItsNewFileName()
         {
             Make("{\"Sensitivity\":61}", "DatSource");
