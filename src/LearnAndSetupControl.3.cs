@@ -834,11 +834,14 @@ namespace WiseDetector
                                 _Rectangle = new RectangleF(oX, oY, sx, sy);
 
 
-                                var gc = pictureBox1.CreateGraphics();
-                                // Image coordinates are converted to control coordinates for
-                                // drawing.
-                                _Rectangle = pictureBox1.GetOffsetRectangle(_Rectangle);
-                                gc.DrawRectangle(new Pen(Color.DarkGreen, 2), _Rectangle.X, _Rectangle.Y, _Rectangle.Width, _Rectangle.Height);
+                                using (var gc = pictureBox1.CreateGraphics())
+                                using (var pen = new Pen(Color.DarkGreen, 2))
+                                {
+                                    // Image coordinates are converted to control coordinates for
+                                    // drawing.
+                                    _Rectangle = pictureBox1.GetOffsetRectangle(_Rectangle);
+                                    gc.DrawRectangle(pen, _Rectangle.X, _Rectangle.Y, _Rectangle.Width, _Rectangle.Height);
+                                }
                             }
                         }
                     }
@@ -921,13 +924,14 @@ namespace WiseDetector
         }
 
         /// <summary>
-        /// This expects a selected lvObj item and reads folder/folder.json under objectDirPath.
-        /// When the last ModelDatas entry has SeletImage, its crop size becomes the default size
-        /// and the result is true. With no entries it recomputes minSizeX and maxSizeX from the
+        /// With a selected lvObj item this reads folder/folder.json under objectDirPath; with none
+        /// it returns false. When the last ModelDatas entry has SeletImage, its crop size becomes
+        /// the default size and the result is true. With no entries it recomputes minSizeX and maxSizeX from the
         /// image width and returns false. A missing file returns false and changes nothing.
         /// </summary>
         public bool HasObjectCrop()
         {
+            if (lvObj.SelectedItems.Count == 0) return false;
             var folder = lvObj.SelectedItems[0].SubItems[2].Text;
             var fi = new FileInfo(Path.Combine(objectDirPath, folder, folder + ".json"));
             if (fi.Exists)

@@ -525,8 +525,10 @@ namespace WiseDetector
                                     selectableRect = new RectangleF(item.reg.Location, item.reg.Size);
                                 }
                                 // Rounds the on-screen width and height up to the next multiple of
-                                // 4 for display only, so a whole-number width of 37 is drawn as
-                                // 40. item.reg itself is left unchanged.
+                                // 4 for display only, so a width of 37 or 36.5 is drawn as 40.
+                                // item.reg itself is left unchanged.
+                                selectableRect.Width = (float)Math.Ceiling(selectableRect.Width);
+                                selectableRect.Height = (float)Math.Ceiling(selectableRect.Height);
                                 while (selectableRect.Width % 4 != 0)
                                 {
                                     selectableRect.Width = selectableRect.Width + 1;

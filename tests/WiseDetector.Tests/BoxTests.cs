@@ -32,6 +32,15 @@ namespace WiseDetector.Tests
             status = fixture.Run(() => fixture.Get<Label>("connectStatusLabel").Text);
             ListView objects = fixture.Get<ListView>("lvObj");
             fixture.Run(() => objects.Items.Add(item).Selected = true);
+            Freeze(640, 480);
+            Assert.True(fixture.Run(() => box.ZoomFactor) >= 1);
+        }
+
+        /// <summary>
+        /// A blank snapshot of the given size on screen, zoomed to fit, with the box sizes for it.
+        /// </summary>
+        private void Freeze(int width, int height)
+        {
             fixture.Set("isVideoStop", true);
             fixture.Set("pic2Playing", false);
             fixture.Call("InitWiseDetector");
@@ -40,14 +49,13 @@ namespace WiseDetector.Tests
             {
                 fixture.Get<Button>("button_pause").Text = "Play";
                 fixture.Get<Button>("btn_AllDelete").Visible = true;
-                box.Image = new Bitmap(640, 480);
+                box.Image = new Bitmap(width, height);
                 box.ZoomToFit();
             });
-            object[] sizes = { 640, 0, 0 };
+            object[] sizes = { width, 0, 0 };
             fixture.Call("determineObjectSize", sizes);
             fixture.Set("minSizeX", sizes[1]);
             fixture.Set("maxSizeX", sizes[2]);
-            Assert.True(fixture.Run(() => box.ZoomFactor) >= 1);
         }
 
         public void Dispose()
@@ -132,6 +140,49 @@ namespace WiseDetector.Tests
         {
             Drag(x, y, toX, toY);
             Assert.Equal(new RectangleF(boxX, boxY, width, height), Selection);
+        }
+
+        [Fact]
+        public void ADragWithNoObjectSelectedDrawsTheFirstBox()
+        {
+            // Leaving the object goes back to live video: the snapshot is taken again.
+            fixture.Run(() => item.Selected = false);
+            Freeze(640, 480);
+            Drag(100, 100, 190, 110);
+            Assert.Equal(new RectangleF(100, 100, 92, 64), Selection);
+        }
+
+        [Fact]
+        public void StoredBoxesAreDrawnWhenTheZoomMakesTheirSidesFractional()
+        {
+            Size size = fixture.Run(() => fixture.Form.Size);
+            fixture.Run(() => fixture.Form.Size = new Size(1133, 700));
+            try
+            {
+                Freeze(1920, 1080);
+                float side = fixture.Run(() => box.GetOffsetRectangle(new RectangleF(0, 0, 192, 192)).Width);
+                Assert.NotEqual(Math.Floor(side), side);
+                Click(500, 500);
+                Click(1200, 600);
+                Assert.Equal(new Rectangle(404, 404, 192, 192), Assert.Single(Boxes).reg);
+
+                // The stored box is drawn with its sides rounded up to a multiple of 4 pixels.
+                RectangleF at = fixture.Run(() => box.GetOffsetRectangle(new RectangleF(404, 404, 192, 192)));
+                Bitmap shot = fixture.Run(() =>
+                {
+                    Bitmap bitmap = new Bitmap(box.Width, box.Height);
+                    box.DrawToBitmap(bitmap, new Rectangle(Point.Empty, box.Size));
+                    return bitmap;
+                });
+                int right = (int)(at.X + Math.Ceiling(side / 4) * 4), bottom = (int)(at.Y + Math.Ceiling(side / 4) * 4);
+                Color positive = fixture.Get<Color>("positiveColor");
+                Assert.Equal(positive.ToArgb(), shot.GetPixel(right, (int)(at.Y + side / 2)).ToArgb());
+                Assert.Equal(positive.ToArgb(), shot.GetPixel((int)(at.X + side / 2), bottom).ToArgb());
+            }
+            finally
+            {
+                fixture.Run(() => fixture.Form.Size = size);
+            }
         }
 
         [Theory]
