@@ -332,8 +332,10 @@ namespace WiseDetector
             }
 
             // Rebuilds selectColorArr in control order. If panels 2 and 5 are chosen, slot 0 gets
-            // panel 2's colour and slot 1 gets panel 5's. Any slot still holding the colour of an
-            // unchosen panel is reset to Color.Empty.
+            // panel 2's colour and slot 1 gets panel 5's. A slot that no chosen panel fills stays
+            // Color.Empty.
+            selectColorArr[0] = Color.Empty;
+            selectColorArr[1] = Color.Empty;
             int j = 0;
             for (byte i = 0; i < 9; i++)
             {
@@ -370,7 +372,7 @@ namespace WiseDetector
 
         /// <summary>
         /// Chosen colours, meaning panels with no border style, get a 3-pixel lime frame. It is
-        /// drawn around the clip rectangle passed to Paint.
+        /// drawn around the panel's client area.
         /// </summary>
         private void panel_color_Paint(object sender, PaintEventArgs e)
         {
@@ -383,7 +385,7 @@ namespace WiseDetector
                     ButtonBorderStyle style = ButtonBorderStyle.Solid;
                     if (e.Graphics != null)
                     {
-                        ControlPaint.DrawBorder(e.Graphics, e.ClipRectangle, bordercolor, border, style,
+                        ControlPaint.DrawBorder(e.Graphics, panel.ClientRectangle, bordercolor, border, style,
                                                                              bordercolor, border, style,
                                                                              bordercolor, border, style,
                                                                              bordercolor, border, style);
@@ -733,15 +735,15 @@ namespace WiseDetector
         private void button8_Click(object sender, EventArgs e)
         {
              
-            // Requires a selected row in lvObj, because SelectedItems[0] is read right after the
-            // confirmation.
+            // With no row selected in lvObj only the detector and the screen are reset; no
+            // object's files are touched.
             if (MessageBox.Show(MultilingualOperation.GetTransText("All learning data will be deleted. Are you sure you want to reset?"), MultilingualOperation.GetTransText("Alert"), MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 // Runs first so the JSON below is rewritten with the reset values: sensitivity 80,
                 // two empty colours and no model data.
                 InitWiseDetector();
 
-                string folderName = lvObj.SelectedItems[0].SubItems[2].Text;
+                string folderName = lvObj.SelectedItems.Count > 0 ? lvObj.SelectedItems[0].SubItems[2].Text : "";
                 FileInfo fileInfo = new FileInfo(Path.Combine(this.objectDirPath, folderName, folderName + ".json"));
                 if (fileInfo.Exists == true)
                 {
@@ -777,8 +779,10 @@ namespace WiseDetector
         /// </summary>
         private void InitWiseDetector()
         {
-            // Creates and initialises a new algorithm handle, then sets sensitivity 80. The track
-            // bar and its label are set to the same 80 below so the screen matches the algorithm.
+            // Releases the previous algorithm handle, creates and initialises a new one, then sets
+            // sensitivity 80. The track bar and its label are set to the same 80 below so the
+            // screen matches the algorithm.
+            if (_pAlg != IntPtr.Zero) wisedet_alg_destroy(_pAlg);
             _pAlg = new IntPtr();    // hangle
             wisedet_alg_create(out _pAlg);
             wisedet_alg_init(this._pAlg);

@@ -83,7 +83,9 @@ namespace WiseDetector.CustomUI
                     }
                     catch (Exception ex)
                     {
-
+                        // The value that failed is recorded, so the loop goes on sleeping and
+                        // pumping events until the value changes again.
+                        Current_val_back = Current_val;
                     }
                 }
                 //Ending after thread has done his task.

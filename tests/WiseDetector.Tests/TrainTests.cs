@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using OpenCvSharp;
 using WiseDetector.Common;
+using WiseDetector.CustomUI;
 using Xunit;
 using static WiseDetector.LearnAndSetupControl;
 
@@ -250,6 +251,56 @@ namespace WiseDetector.Tests
             Assert.Equal(0UL, wisedet_alg_checkModelValidation_bstr(fx.Get<IntPtr>("_pAlg"), Path.Combine(dir, "Reset7.bin")));
             fx.Call("LoadLearnJson", "Reset7");
             Assert.False(Frames.Trained(fx.Get<IntPtr>("_pAlg")));
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task ResetWithNoObjectSelectedResetsTheScreenOnly()
+        {
+            Snapshot("ResetNone7", Frames.Make((64, 64, 32)));
+            LearnData data = new LearnData { Sensitivity = 30 };
+            File.WriteAllText(Path.Combine(dir, "ResetNone7.json"), JsonConvert.SerializeObject(data));
+            fx.Run(() => fx.Get<ListView>("lvObj").SelectedItems.Clear());
+            fx.Run(() => fx.Get<TrackBar>("trackBar_Sensitivity").Value = 30);
+
+            var answer = fx.AnswerNextDialog(DialogResult.Yes);
+            fx.Call("button8_Click", null, EventArgs.Empty);
+            await answer;
+
+            Assert.Equal(80, fx.Run(() => fx.Get<TrackBar>("trackBar_Sensitivity").Value));
+            Assert.Equal(30, Json().Sensitivity);
+        }
+    }
+
+    [Collection("Program")]
+    public class ProgressDialogTests
+    {
+        private readonly ProgramFixture fx;
+
+        public ProgressDialogTests(ProgramFixture fx)
+        {
+            this.fx = fx;
+        }
+
+        [Fact]
+        public void TheDialogStillAnswersAfterAProgressItCannotShow()
+        {
+            LearnProgressDialog.Total_val = 1;
+            LearnProgressDialog.Current_val = 0;
+            fx.Run(() => LearnProgressDialog.SplashShow());
+            LearnProgressDialog dialog = null;
+            ProgramFixture.WaitFor(() => (dialog = fx.Run(() => Application.OpenForms.OfType<LearnProgressDialog>().FirstOrDefault())) != null && dialog.IsHandleCreated);
+            try
+            {
+                // 200 % is past the progress bar's range.
+                LearnProgressDialog.Current_val = 2;
+                System.Threading.Thread.Sleep(300);
+                Assert.True(System.Threading.Tasks.Task.Run(() => dialog.Invoke(new Action(() => { }))).Wait(3000), "The dialog stopped answering");
+            }
+            finally
+            {
+                fx.Run(() => LearnProgressDialog.SplashClose(fx.Form));
+            }
+            ProgramFixture.WaitFor(() => fx.Run(() => !Application.OpenForms.OfType<LearnProgressDialog>().Any()));
         }
     }
 }
