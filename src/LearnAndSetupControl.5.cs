@@ -245,6 +245,10 @@ namespace WiseDetector
                     imageImport_savePath = string.Empty;
                     MessageBox.Show(MultilingualOperation.GetTransText("Image import failed."), MultilingualOperation.GetTransText("Alert"));
                 }
+                finally
+                {
+                    if (image != null) image.Dispose();
+                }
             };
         }
 

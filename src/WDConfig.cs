@@ -74,6 +74,7 @@ namespace WiseDetector
             catch (Exception exc)
             {
                 Trace.WriteLine(exc);
+                return EnumList.FuncResult.Error;
             }
             finally
             {
