@@ -926,8 +926,9 @@ namespace WiseDetector
         /// <summary>
         /// With a selected lvObj item this reads folder/folder.json under objectDirPath; with none
         /// it returns false. When the last ModelDatas entry has SeletImage, its crop size becomes
-        /// the default size and the result is true. With no entries it recomputes minSizeX and maxSizeX from the
-        /// image width and returns false. A missing file returns false and changes nothing.
+        /// the default size and the result is true. With no entries it recomputes minSizeX and
+        /// maxSizeX from the image width and returns false. A missing file returns false and
+        /// changes nothing.
         /// </summary>
         public bool HasObjectCrop()
         {
