@@ -154,7 +154,7 @@ namespace WiseDetector
                 }
                 lvPositive.Items.Add(new ListViewItem(model.SeletImage.Name, imageListPosi.Images.Count - 1));
             }
-            az();
+            ShowSampleCount();
         }
     }
 }

@@ -133,18 +133,18 @@ namespace WiseDetector
             }
         }
 
-        private void ay()
+        private void HideInformPanel()
         {
             this.panel_inform.Visible = false;
         }
 
-        private void az()
+        private void ShowSampleCount()
         {
             // Shows the translated "Samples" caption with the positive list's current item count.
             this.label_pos_count.Text = string.Format("{0} : {1}", MultilingualOperation.GetTransText("Samples"), this.lvPositive.Items.Count);
         }
 
-        private void bi()
+        private void RefreshPictureBox()
         {
             this.pictureBox1.Refresh();
         }

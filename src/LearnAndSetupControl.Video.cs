@@ -33,7 +33,7 @@ namespace WiseDetector
                     lastVideoFrameTime = DateTime.Now;
                     Invoke(new MethodInvoker(() =>
                     {
-                        ay();
+                        HideInformPanel();
                         button1.Visible = false;
                         pictureBox1.Visible = true;
                     }));
