@@ -709,7 +709,7 @@ namespace WiseDetector
 
                 pictureBox1.Refresh();
 
-                btn_AllInsert_Click(sender, e);
+                btn_AllInvert_Click(sender, e);
             }
 
             // This clears the resize and move flag for the next release.

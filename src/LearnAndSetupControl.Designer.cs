@@ -42,11 +42,11 @@ namespace WiseDetector
             this.btn_Drawing = NewButton("Draw", 208, this.btn_Drawing_Click);
             this.btn_Select = NewButton("Select", 308, this.btn_Select_Click);
             this.button_nega_draw = NewButton("Negative", 408, this.button_nega_draw_Click);
-            this.btn_AllInvert = NewButton("Invert", 508, this.btn_AllInsert_Click);
+            this.btn_AllInvert = NewButton("Invert", 508, this.btn_AllInvert_Click);
             this.btn_Delete = NewButton("Delete", 608, this.btn_Delete_Click);
             this.btn_AllDelete = NewButton("Delete All", 708, this.btn_AllDelete_Click);
             this.Learn = NewButton("Train", 808, this.Learn_Click);
-            this.buttonReset = NewButton("Reset", 908, this.button8_Click);
+            this.buttonReset = NewButton("Reset", 908, this.buttonReset_Click);
             this.Learn.Visible = this.buttonReset.Visible = true;
             this.Learn.Enabled = this.buttonReset.Enabled = false;
 
@@ -59,13 +59,13 @@ namespace WiseDetector
 
             this.connectStatusLabel = new Label { Dock = DockStyle.Top, Height = 90, TextAlign = ContentAlignment.MiddleCenter };
             this.circleProgress1 = new CircleProgress { Dock = DockStyle.Top, Height = 80 };
-            this.button1 = new Button { Text = "Reconnect", Size = new Size(120, 32), Location = new Point(10, 180) };
-            this.button1.Click += this.btnReconnect_Click;
+            this.buttonReconnect = new Button { Text = "Reconnect", Size = new Size(120, 32), Location = new Point(10, 180) };
+            this.buttonReconnect.Click += this.buttonReconnect_Click;
             this.downloadPathLabel = new Label { AutoSize = true, Location = new Point(140, 188), Visible = false };
             this.linkLabel1 = new LinkLabel { Text = "DirectX SDK", AutoSize = true, Location = new Point(300, 188), Visible = false };
             this.linkLabel1.LinkClicked += this.linkLabel1_LinkClicked;
             this.panel_inform = new Panel { Dock = DockStyle.Top, Height = 230 };
-            this.panel_inform.Controls.AddRange(new Control[] { this.button1, this.downloadPathLabel, this.linkLabel1, this.circleProgress1, this.connectStatusLabel });
+            this.panel_inform.Controls.AddRange(new Control[] { this.buttonReconnect, this.downloadPathLabel, this.linkLabel1, this.circleProgress1, this.connectStatusLabel });
 
             this.listView1 = new ListView { Dock = DockStyle.Bottom, Height = 80, FullRowSelect = true, MultiSelect = false };
             this.listView1.SelectedIndexChanged += this.listView1_SelectedIndexChanged;

@@ -85,7 +85,7 @@ namespace WiseDetector
             isFirstRect = false;
             pictureBox1.isMouseHoldMove = false;
         }
-        private void btn_AllInsert_Click(object sender, EventArgs e)
+        private void btn_AllInvert_Click(object sender, EventArgs e)
         {
             // A drawn region that is not yet stored is inverted by swapping its colour between
             // positive and negative.
@@ -138,7 +138,7 @@ namespace WiseDetector
             isFirstRect = false;
         }
 
-        public void button2_Click(object sender, EventArgs e)
+        public void buttonSetup_Click(object sender, EventArgs e)
         {
             TranslateFormLanguage();
             this.panel_sen.Visible = true;
@@ -152,7 +152,7 @@ namespace WiseDetector
             }
         }
 
-        public void button1_Click(object sender, EventArgs e)
+        public void buttonLearn_Click(object sender, EventArgs e)
         {
             TranslateFormLanguage();
             this.panel_sen.Visible = false;
@@ -251,7 +251,7 @@ namespace WiseDetector
                 SetConnectStatusLabel(MultilingualOperation.GetTransText("Failed to get profile information"));
             }
 
-            this.button1.Text = MultilingualOperation.GetTransText("Reconnect");
+            this.buttonReconnect.Text = MultilingualOperation.GetTransText("Reconnect");
 
             this.label1.Text = MultilingualOperation.GetTransText("Sensitivity");
             this.lbl_Sensitivity.Text = MultilingualOperation.GetTransText("Sensitivity");
@@ -732,7 +732,7 @@ namespace WiseDetector
                 
             }));
         }
-        private void button8_Click(object sender, EventArgs e)
+        private void buttonReset_Click(object sender, EventArgs e)
         {
              
             // With no row selected in lvObj only the detector and the screen are reset; no

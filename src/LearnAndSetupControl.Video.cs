@@ -34,7 +34,7 @@ namespace WiseDetector
                     Invoke(new MethodInvoker(() =>
                     {
                         HideInformPanel();
-                        button1.Visible = false;
+                        buttonReconnect.Visible = false;
                         pictureBox1.Visible = true;
                     }));
                 }
@@ -44,7 +44,7 @@ namespace WiseDetector
                     {
                         SetConnectStatusLabel(connectionFailMsg);
                         circleProgress1.Visible = false;
-                        button1.Visible = true;
+                        buttonReconnect.Visible = true;
                         panel_inform.Visible = true;
                         if ((DateTime.Now - lastReconnect).TotalSeconds >= 10)
                         {
@@ -59,10 +59,10 @@ namespace WiseDetector
             }
         }
 
-        private void btnReconnect_Click(object sender, EventArgs e)
+        private void buttonReconnect_Click(object sender, EventArgs e)
         {
             SetConnectStatusLabel(MultilingualOperation.GetTransText("Connecting..."));
-            button1.Visible = false;
+            buttonReconnect.Visible = false;
             circleProgress1.Visible = true;
             lastVideoFrameTime = DateTime.Now;
             ConnectSelectedChannel();

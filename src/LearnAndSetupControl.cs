@@ -174,7 +174,7 @@ namespace WiseDetector
         private ColumnHeader columnHeader3;
         private ColumnHeader columnHeader4;
         private Panel panel_inform;
-        private Button button1;
+        private Button buttonReconnect;
         private Label connectStatusLabel;
         private Panel panel4;
         private TableLayoutPanel tableLayoutPanel2;
@@ -314,7 +314,7 @@ namespace WiseDetector
             circleProgress1.Visible = true;
             circleProgress1.BringToFront();
 
-            button1.Visible = false;
+            buttonReconnect.Visible = false;
             panel_inform.Visible = true;
 
             ReadFile();

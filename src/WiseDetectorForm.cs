@@ -28,8 +28,8 @@ namespace WiseDetector
             LearnAndSetupControl control = LearnAndSetupControl.Instance;
             control.Dock = DockStyle.Fill;
             Controls.AddRange(new Control[] { control, top });
-            buttonLearn.Click += control.button1_Click;
-            buttonSetup.Click += control.button2_Click;
+            buttonLearn.Click += control.buttonLearn_Click;
+            buttonSetup.Click += control.buttonSetup_Click;
             buttonLearn.Click += (s, e) => setupView = false;
             buttonSetup.Click += (s, e) => setupView = true;
 
@@ -63,11 +63,11 @@ namespace WiseDetector
 
             if (setupView)
             {
-                LearnAndSetupControl.Instance.button2_Click(this, EventArgs.Empty);
+                LearnAndSetupControl.Instance.buttonSetup_Click(this, EventArgs.Empty);
             }
             else
             {
-                LearnAndSetupControl.Instance.button1_Click(this, EventArgs.Empty);
+                LearnAndSetupControl.Instance.buttonLearn_Click(this, EventArgs.Empty);
             }
         }
 

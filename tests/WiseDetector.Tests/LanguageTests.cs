@@ -179,7 +179,7 @@ namespace WiseDetector.Tests
             finally
             {
                 program.Run(() => radio[0].PerformClick());
-                program.Run(() => program.Control.button1_Click(null, null));
+                program.Run(() => program.Control.buttonLearn_Click(null, null));
                 File.Delete(LanguageTests.path);
             }
         }

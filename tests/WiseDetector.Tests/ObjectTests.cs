@@ -120,11 +120,11 @@ namespace WiseDetector.Tests
         public void TunedSettingsAreSavedWithTheModelData()
         {
             Make("{\"Color\":[\"\",\"\"],\"ModelDatas\":[{\"SeletImage\":{\"Name\":\"0000\",\"Crop\":\"1, 2, 3, 4\"}}]}", "Tuned");
-            fx.Call("button2_Click", null, EventArgs.Empty);
+            fx.Call("buttonSetup_Click", null, EventArgs.Empty);
             fx.Run(() => fx.Get<TrackBar>("trackBar_Sensitivity").Value = 42);
             fx.Call("trackBar_Sensitivity_Scroll", null, EventArgs.Empty);
             fx.Call("tableLayoutPanel_Color_Click", fx.Run(() => fx.Get<TableLayoutPanel>("tableLayoutPanel1").Controls[6]), EventArgs.Empty);
-            fx.Call("button1_Click", null, EventArgs.Empty);
+            fx.Call("buttonLearn_Click", null, EventArgs.Empty);
 
             LearnData data = Load("Tuned");
             Assert.Equal(42, data.Sensitivity);
@@ -137,7 +137,7 @@ namespace WiseDetector.Tests
         {
             Make("{\"Sensitivity\":50}", "NullLists");
             Task<string> yes = fx.AnswerNextDialog(DialogResult.Yes);
-            fx.Call("button8_Click", null, EventArgs.Empty);
+            fx.Call("buttonReset_Click", null, EventArgs.Empty);
             yes.Wait();
 
             LearnData data = Load("NullLists");

@@ -242,7 +242,7 @@ namespace WiseDetector.Tests
             File.WriteAllText(Path.Combine(dir, "Reset7.json"), JsonConvert.SerializeObject(data));
 
             var answer = fx.AnswerNextDialog(DialogResult.Yes);
-            fx.Call("button8_Click", null, EventArgs.Empty);
+            fx.Call("buttonReset_Click", null, EventArgs.Empty);
             await answer;
 
             Assert.Empty(Json().ModelDatas);
@@ -263,7 +263,7 @@ namespace WiseDetector.Tests
             fx.Run(() => fx.Get<TrackBar>("trackBar_Sensitivity").Value = 30);
 
             var answer = fx.AnswerNextDialog(DialogResult.Yes);
-            fx.Call("button8_Click", null, EventArgs.Empty);
+            fx.Call("buttonReset_Click", null, EventArgs.Empty);
             await answer;
 
             Assert.Equal(80, fx.Run(() => fx.Get<TrackBar>("trackBar_Sensitivity").Value));

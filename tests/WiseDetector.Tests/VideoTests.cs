@@ -43,17 +43,17 @@ namespace WiseDetector.Tests
             // Nothing listens on this port of the test range, so the video stops.
             program.Set("lastReconnect", DateTime.Now);
             program.Get<OscarRTSPWrapper>("oscar").Reconnect("rtsp://127.0.0.1:18169/none", "admin", "x");
-            ProgramFixture.WaitFor(() => Showing("button1") && Showing("panel_inform"), 15000);
+            ProgramFixture.WaitFor(() => Showing("buttonReconnect") && Showing("panel_inform"), 15000);
             Assert.Contains("Connection Failed", program.Get<Label>("connectStatusLabel").Text);
 
-            program.Call("btnReconnect_Click", null, EventArgs.Empty);
+            program.Call("buttonReconnect_Click", null, EventArgs.Empty);
             WaitForFrames();
-            Assert.False(Showing("button1"));
+            Assert.False(Showing("buttonReconnect"));
 
             // Without the button the control tries again by itself once lastReconnect is old.
             program.Set("lastReconnect", DateTime.MinValue);
             program.Get<OscarRTSPWrapper>("oscar").Reconnect("rtsp://127.0.0.1:18169/none", "admin", "x");
-            ProgramFixture.WaitFor(() => Showing("button1"), 15000);
+            ProgramFixture.WaitFor(() => Showing("buttonReconnect"), 15000);
             WaitForFrames();
         }
 
