@@ -68,16 +68,16 @@ namespace WiseDetector
 
             if (pointinrect)
             {
-                if (isDrawning && !isSelect)
+                if (isDrawing && !isSelect)
                     btn_Select_Click(sender, e);
             }
             else
             {
-                if (!isDrawning && isSelect && !pictureBox1.isChangeSizeOrMove)
+                if (!isDrawing && isSelect && !pictureBox1.isChangeSizeOrMove)
                     btn_Drawing_Click(sender, e);
             }
 
-            if (isDrawning && !isSelect)
+            if (isDrawing && !isSelect)
             {
                 if (AOIList.Count == 0)
                     ResetGetObjectCrop();
@@ -287,7 +287,7 @@ namespace WiseDetector
                         if (isDragDraw)
                         {
                             isDragDraw = false;
-                            goto RETRUN;
+                            goto RETURN;
                         }
                     }
                 }
@@ -533,7 +533,7 @@ namespace WiseDetector
 
             // Both the normal path and the long-drag jump end here. With no regions, a visible
             // selection keeps isMouseHoldMove set.
-            RETRUN:
+            RETURN:
                 if (AOIList.Count == 0)
                 {
                     if (pictureBox1.SelectionRegion.IsEmpty == false) pictureBox1.isMouseHoldMove = true;
@@ -542,7 +542,7 @@ namespace WiseDetector
                     pictureBox1.isMouseHoldMove = false;
                 pictureBox1.Refresh();
             }
-            else if (isSelect && !isDrawning && e.Button == MouseButtons.Left)
+            else if (isSelect && !isDrawing && e.Button == MouseButtons.Left)
             {
                 if (AOIList.Count > 0)
                 {
@@ -629,7 +629,7 @@ namespace WiseDetector
                 }
                 pictureBox1.Refresh();
             }
-            else if (isSelect && !isDrawning && e.Button == MouseButtons.Right)
+            else if (isSelect && !isDrawing && e.Button == MouseButtons.Right)
             {
                 // 이미 셀렉션이 생성된 렉 틀(RectTrackers) 이 있으면
                 if (AOIList.Count > 0)
@@ -1050,7 +1050,7 @@ namespace WiseDetector
             if (isSelect == false)
             {
                 isSelect = true;
-                isDrawning = false;
+                isDrawing = false;
                 SetButtonLayout();
                 // This runs before the selection is cleared, so it still sees the pending
                 // selection.
@@ -1062,9 +1062,9 @@ namespace WiseDetector
 
         private void btn_Drawing_Click(object sender, EventArgs e)
         {
-            if (isDrawning == false)
+            if (isDrawing == false)
             {
-                isDrawning = true;
+                isDrawing = true;
                 isSelect = false;
                 // Region selection flags are cleared before returning to drawing.
                 ObjectsDefaultState();

@@ -111,7 +111,7 @@ namespace WiseDetector
             // the control is being torn down.
             if (this.Visible && !this.Disposing)
             {
-                timerGetChennel.Start();
+                timerGetChannel.Start();
             }
         }
 
@@ -126,7 +126,7 @@ namespace WiseDetector
             {
                 DeviceManagerSingleton.Instance.GetDevice(firstItemMac, out Common.FensafenDevice device);
                 CreateChannelBtn(device.MaxChannel);
-                timerGetChennel.Stop();
+                timerGetChannel.Stop();
                 // The cast assumes the hosting form is a WiseDetectorForm.
                 if (this.ParentForm != null)
                 {

@@ -141,8 +141,8 @@ namespace WiseDetector
             this.splitContainer2.Panel2.Controls.AddRange(new Control[] { this.splitContainer1, this.panel_col, this.panel_sen, this.lbl_Sensitivity, this.label3 });
             this.lbl_Sensitivity.Visible = this.label3.Visible = false;
 
-            this.timerGetChennel = new Timer(this.components) { Interval = 500 };
-            this.timerGetChennel.Tick += this.CheckInitChannel;
+            this.timerGetChannel = new Timer(this.components) { Interval = 500 };
+            this.timerGetChannel.Tick += this.CheckInitChannel;
 
             this.Controls.AddRange(new Control[] { this.splitContainer2, this.panel_footer, this.panel3 });
             this.Size = new Size(1280, 720);

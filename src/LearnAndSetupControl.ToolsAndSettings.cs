@@ -20,7 +20,7 @@ namespace WiseDetector
         /// </summary>
         void SetButtonLayout()
         {
-            if (isDrawning == true)
+            if (isDrawing == true)
             {
                 btn_Drawing.BackColor = SystemColors.ActiveBorder;
                 btn_Select.BackColor = SystemColors.Window;
@@ -632,16 +632,16 @@ namespace WiseDetector
 
                     // Each kept box is tagged with the name in the selected list row, or "New
                     // Object" when no row is selected.
-                    string folderNmae = "";
+                    string folderName = "";
                     if (lvObj.SelectedItems.Count > 0)
                     {
-                        folderNmae = lvObj.SelectedItems[0].SubItems[2].Text;
+                        folderName = lvObj.SelectedItems[0].SubItems[2].Text;
                     }
                     else
                     {
-                        folderNmae = "New Object";
+                        folderName = "New Object";
                     }
-                    detObj.folderLabel = folderNmae;
+                    detObj.folderLabel = folderName;
 
                     AOIList.Add(detObj);
                 }
@@ -816,7 +816,7 @@ namespace WiseDetector
                 this.AOIList.Clear();
             }
             
-            isDrawning = false;
+            isDrawing = false;
             isSelect = false;
             timeStamp = 1;
             this.imageListPosi.Images.Clear();

@@ -61,7 +61,7 @@ namespace WiseDetector
         public IntPtr _pAlg;
         public string strNameCapture;
         public Mat cvImg;
-        public bool isDrawning;
+        public bool isDrawing;
         public bool isSelect;
         public bool isShowLabel;
         public bool isDragDraw;
@@ -181,7 +181,7 @@ namespace WiseDetector
         private FlowLayoutPanel flowLayoutPanel1;
         private CheckBox btnCh4;
         private CheckBox btnCh3;
-        private System.Windows.Forms.Timer timerGetChennel;
+        private System.Windows.Forms.Timer timerGetChannel;
         private CircleProgress circleProgress1;
         private Label downloadPathLabel;
         private LinkLabel linkLabel1;
@@ -650,7 +650,7 @@ namespace WiseDetector
             AddSelectionObjectToAOList();
             objAtTmp = -1;
             pictureBox1.SelectionRegion = Rectangle.Empty;
-            isDrawning = false;
+            isDrawing = false;
             isSelect = false;
             Learn.Text = MultilingualOperation.GetTransText("Train");
             // The same button toggles between snapshot and live view. The snapshot path runs only
@@ -713,12 +713,12 @@ namespace WiseDetector
                 if (isLearned)
                 {
                     isSelect = true;
-                    isDrawning = false;
+                    isDrawing = false;
                 }
                 else
                 {
                     isSelect = false;
-                    isDrawning = true;
+                    isDrawing = true;
                 }
                 SetButtonLayout();
 

@@ -43,7 +43,7 @@ namespace WiseDetector.Common
                 }
             }
         }
-        public object Lockcker
+        public object Locker
         {
             get { return _publicLock; }
         }
@@ -68,7 +68,7 @@ namespace WiseDetector.Common
 
             // The list is read and written only under the lock, and a device is put in it only
             // once its credentials, address and ports are set.
-            lock (Lockcker)
+            lock (Locker)
             {
                 try
                 {
@@ -115,7 +115,7 @@ namespace WiseDetector.Common
         public FuncResult GetDevice(string key, out FensafenDevice outDevice)
         {
            
-            lock (Lockcker)
+            lock (Locker)
             {
                 try
                 {

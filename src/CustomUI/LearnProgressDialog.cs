@@ -16,7 +16,7 @@ namespace WiseDetector.CustomUI
         private ProgressBar progressBar1;
         private Label label2;
         [DllImport("user32.dll")]
-        static extern bool SetForegrounWindow(IntPtr hWnd);
+        static extern bool SetForegroundWindow(IntPtr hWnd);
         private bool cannotClose = true; //Dialog can not be closed
 
 

@@ -236,7 +236,7 @@ namespace WiseDetector.Tests
             Assert.True(fixture.Get<bool>("isSelect"));
 
             Click(600, 50);
-            Assert.True(fixture.Get<bool>("isDrawning"));
+            Assert.True(fixture.Get<bool>("isDrawing"));
             Assert.False(Boxes[0].IsSelected);
         }
 
