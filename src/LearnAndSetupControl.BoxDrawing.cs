@@ -309,7 +309,7 @@ namespace WiseDetector
                     return;
                 }
 
-                int cxsity = 1;
+                int posNeg = 1;
                 #region 너비 체크
                 // For a plain click, x,y is the centre of the new box. It is pulled in so a box of
                 // the default size, or of the current or first region's size, fits in
@@ -358,12 +358,12 @@ namespace WiseDetector
 
                     int px = x;
                     int py = y;
-                    int pw = (int)pictureBox1.SelectionRegion.X;
-                    int ph = (int)pictureBox1.SelectionRegion.Y;
+                    int rx = (int)pictureBox1.SelectionRegion.X;
+                    int ry = (int)pictureBox1.SelectionRegion.Y;
                     int pwidth = (int)pictureBox1.SelectionRegion.Width;
                     int pheight = (int)pictureBox1.SelectionRegion.Height;
 
-                    if (pointInRect(px, py, pw, ph, pwidth, pheight))
+                    if (pointInRect(px, py, rx, ry, pwidth, pheight))
                     {
                         pictureBox1.isChangeSizeOrMove = false;
                         Cursor.Current = Cursors.Default;
@@ -438,11 +438,11 @@ namespace WiseDetector
                 // 셀렉션이 생성되면
                 if (rectTmp.Width > 0 && rectTmp.Height > 0 && !pictureBox1.isChangeSizeOrMove)
                 {
-                    // cxsity is +1 for the positive colour and -1 for any other colour.
+                    // posNeg is +1 for the positive colour and -1 for any other colour.
                     if (pictureBox1.SelectionColor == positiveColor)
-                        cxsity = 1;
+                        posNeg = 1;
                     else
-                        cxsity = -1;
+                        posNeg = -1;
 
                     if (Ao != null)
                     {
@@ -457,7 +457,7 @@ namespace WiseDetector
 
                         Ao.folderLabel = folderLabel;
                         labelLastObj = folderLabel;
-                        Ao.statusObject = cxsity;
+                        Ao.statusObject = posNeg;
                         AOIList.Add(Ao);
                     }
                 }
@@ -490,27 +490,27 @@ namespace WiseDetector
                 }
                 else
                 {
-                    int AListCont = AOIList.Count - 1;
-                    if (AOIList[AListCont].reg.Width <= 0 || AOIList[AListCont].reg.Height <= 0)
+                    int lastIndex = AOIList.Count - 1;
+                    if (AOIList[lastIndex].reg.Width <= 0 || AOIList[lastIndex].reg.Height <= 0)
                     {
                         pictureBox1.SelectionRegion = new RectangleF(x - defaultSizeX / 2, y - defaultSizeY / 2, defaultSizeX, defaultSizeY);
                     }
                     else
                     {
                         // 크롭 사이즈가 화면을 벗어나지 않게
-                        if (x + AOIList[AListCont].reg.Width / 2 > pictureBox1.Image.Width)
-                            x -= x + AOIList[AListCont].reg.Width / 2 - pictureBox1.Image.Width;
-                        if (x - AOIList[AListCont].reg.Width / 2 < 0)
-                            x += AOIList[AListCont].reg.Width / 2 - x;
+                        if (x + AOIList[lastIndex].reg.Width / 2 > pictureBox1.Image.Width)
+                            x -= x + AOIList[lastIndex].reg.Width / 2 - pictureBox1.Image.Width;
+                        if (x - AOIList[lastIndex].reg.Width / 2 < 0)
+                            x += AOIList[lastIndex].reg.Width / 2 - x;
 
-                        if (y + AOIList[AListCont].reg.Height / 2 > pictureBox1.Image.Height)
-                            y -= y + AOIList[AListCont].reg.Height / 2 - pictureBox1.Image.Height;
+                        if (y + AOIList[lastIndex].reg.Height / 2 > pictureBox1.Image.Height)
+                            y -= y + AOIList[lastIndex].reg.Height / 2 - pictureBox1.Image.Height;
 
-                        if (y - AOIList[AListCont].reg.Height / 2 < 0)
-                            y += AOIList[AListCont].reg.Height / 2 - y;
+                        if (y - AOIList[lastIndex].reg.Height / 2 < 0)
+                            y += AOIList[lastIndex].reg.Height / 2 - y;
 
-                        float oX = x - AOIList[AListCont].reg.Width / 2;
-                        float oY = y - AOIList[AListCont].reg.Height / 2;
+                        float oX = x - AOIList[lastIndex].reg.Width / 2;
+                        float oY = y - AOIList[lastIndex].reg.Height / 2;
 
                         if (oX == 0 && oY == 0 && upPoint.X == 0 && upPoint.Y == 0)
                         {
@@ -518,7 +518,7 @@ namespace WiseDetector
                         }
                         else
                         {
-                            pictureBox1.SelectionRegion = new RectangleF(oX, oY, AOIList[AListCont].reg.Width, AOIList[AListCont].reg.Height);
+                            pictureBox1.SelectionRegion = new RectangleF(oX, oY, AOIList[lastIndex].reg.Width, AOIList[lastIndex].reg.Height);
                         }
                     }
                 }
@@ -586,11 +586,11 @@ namespace WiseDetector
                     {
                         RectangleF cropRectTmp = pictureBox1.SelectionRegion;
 
-                        int cnt = 1;
+                        int posNeg = 1;
                         if (pictureBox1.SelectionColor == positiveColor)
-                            cnt = 1;
+                            posNeg = 1;
                         else
-                            cnt = -1;
+                            posNeg = -1;
 
                         #region 너비 체크
                         while (cropRectTmp.Width % 4 != 0)
@@ -601,7 +601,7 @@ namespace WiseDetector
 
                         Rectangle rectTmp = new Rectangle((int)cropRectTmp.X, (int)cropRectTmp.Y, (int)cropRectTmp.Width, (int)cropRectTmp.Height);
 
-                        AOIObject newAo = new AOIObject(rectTmp, true, ShapeType.RECTANGLE, cnt, -1, -1);
+                        AOIObject newAo = new AOIObject(rectTmp, true, ShapeType.RECTANGLE, posNeg, -1, -1);
 
                         if (objAtTmp > -1)
                         {
@@ -672,11 +672,11 @@ namespace WiseDetector
 
                         RectangleF cropRectTmp = pictureBox1.SelectionRegion;
 
-                        int cnt = 1;
+                        int posNeg = 1;
                         if (pictureBox1.SelectionColor == positiveColor)
-                            cnt = 1;
+                            posNeg = 1;
                         else
-                            cnt = -1;
+                            posNeg = -1;
 
                         #region 너비 체크
                         while (cropRectTmp.Width % 4 != 0)
@@ -688,7 +688,7 @@ namespace WiseDetector
                         Rectangle rectTmp = new Rectangle((int)cropRectTmp.X, (int)cropRectTmp.Y, (int)cropRectTmp.Width, (int)cropRectTmp.Height);
 
                         // 셀렉션이 생성되면 
-                        AOIObject newAo = new AOIObject(rectTmp, true, ShapeType.RECTANGLE, cnt, -1, -1);
+                        AOIObject newAo = new AOIObject(rectTmp, true, ShapeType.RECTANGLE, posNeg, -1, -1);
 
                         if (objAtTmp > -1)
                         {

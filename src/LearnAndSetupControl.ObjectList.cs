@@ -81,7 +81,7 @@ namespace WiseDetector
                         }
                     }
 
-                    bool isDel = false;
+                    bool isKept = false;
                     if (objLearnData.ModelDatas != null)
                     {
                         if (objLearnData.ModelDatas.Count > 0)
@@ -97,13 +97,11 @@ namespace WiseDetector
                                         // image name.
                                         if (image.Name.Substring(0, (image.Name.Length - 4)) == item.SeletImage.Name)
                                         {
-                                            // isDel here means "keep": a match with any model
-                                            // entry protects the file.
-                                            isDel = true;
+                                            isKept = true;
                                         }
                                     }
 
-                                    if (!isDel)
+                                    if (!isKept)
                                     {
                                         FileInfo delFile = new FileInfo(Path.Combine(objectDirPath, selectDir, image.Name));
                                         if (delFile.Exists)
@@ -113,7 +111,7 @@ namespace WiseDetector
                                     }
                                     // Reset per image so one kept file does not protect the
                                     // following ones.
-                                    isDel = false;
+                                    isKept = false;
                                 }
                             }
                         }
@@ -264,19 +262,19 @@ namespace WiseDetector
                 MessageBox.Show(MultilingualOperation.GetTransText("Please select the object before save."));
                 return;
             }
-            SaveFileDialog openFileDlg = new SaveFileDialog();
+            SaveFileDialog saveFileDlg = new SaveFileDialog();
 
-            openFileDlg.DefaultExt = "dat";
-            openFileDlg.Filter = "Data Files (*.dat)|*.dat";
-            openFileDlg.Title = @"Save an object File";
-            openFileDlg.InitialDirectory = objectDirPath;
+            saveFileDlg.DefaultExt = "dat";
+            saveFileDlg.Filter = "Data Files (*.dat)|*.dat";
+            saveFileDlg.Title = @"Save an object File";
+            saveFileDlg.InitialDirectory = objectDirPath;
             // Column 2 holds the object (folder) name; columns 0 and 1 are the blank label and the
             // row number.
-            openFileDlg.FileName = lvObj.SelectedItems[0].SubItems[2].Text + ".dat";
+            saveFileDlg.FileName = lvObj.SelectedItems[0].SubItems[2].Text + ".dat";
 
-            if (openFileDlg.ShowDialog() == DialogResult.OK)
+            if (saveFileDlg.ShowDialog() == DialogResult.OK)
             {
-                var file = new FileInfo(openFileDlg.FileName);
+                var file = new FileInfo(saveFileDlg.FileName);
                 if (file.Extension != ".dat")
                 {
                     MessageBox.Show(MultilingualOperation.GetTransText("It is not a '.dat' format file."));
@@ -286,17 +284,17 @@ namespace WiseDetector
                 var selectDir = (string)lvObj.SelectedItems[0].SubItems[2].Text;
                 var path = objectDirPath + "\\" + selectDir;
                 // 전체 경로
-                var preFilePath = Path.GetDirectoryName(openFileDlg.FileName);
-                var fileName = Path.GetFileNameWithoutExtension(openFileDlg.FileName);
-                var extensionName = String.Format("{0}_{1}", fileName, DateTime.Now.ToString("yyyyMMddHHmmss")) + ".zip";
-                var fullPath = Path.Combine(preFilePath, extensionName);
+                var preFilePath = Path.GetDirectoryName(saveFileDlg.FileName);
+                var fileName = Path.GetFileNameWithoutExtension(saveFileDlg.FileName);
+                var zipFileName = String.Format("{0}_{1}", fileName, DateTime.Now.ToString("yyyyMMddHHmmss")) + ".zip";
+                var fullPath = Path.Combine(preFilePath, zipFileName);
 
                 // Creating the zip inside the very folder being zipped would make the archive
                 // include itself, so in that case the temporary file is written to the objects
                 // root instead.
                 if (path.ToLower() == preFilePath.ToLower())
                 {
-                    fullPath = Path.Combine(objectDirPath, extensionName);
+                    fullPath = Path.Combine(objectDirPath, zipFileName);
                 }
 
                 try
@@ -305,12 +303,12 @@ namespace WiseDetector
 
                     // File.Move does not overwrite, so the existing target is deleted just before
                     // the move; if the move then fails the old file is already gone.
-                    if (File.Exists(openFileDlg.FileName))
+                    if (File.Exists(saveFileDlg.FileName))
                     {
-                        File.Delete(openFileDlg.FileName);
+                        File.Delete(saveFileDlg.FileName);
                     }
 
-                    File.Move(fullPath, openFileDlg.FileName);
+                    File.Move(fullPath, saveFileDlg.FileName);
 
                     MessageBox.Show(lvObj.SelectedItems[0].SubItems[2].Text + " " + MultilingualOperation.GetTransText("save success."),
                         MultilingualOperation.GetTransText("Save"), MessageBoxButtons.OK);
