@@ -29,7 +29,7 @@ namespace WiseDetector
 
             Cursor.Current = Cursors.WaitCursor;
             // A trained state locks the box size through isFixedSizeRec.
-            UInt64 ret = wisedet_alg_istraied(_pAlg, out bTrained);
+            wisedet_alg_istraied(_pAlg, out bTrained);
 
             if (bTrained)
             {
@@ -277,18 +277,15 @@ namespace WiseDetector
                     }
                 }
 
-                if (true)
+                // A drag ending more than 120 image pixels from the press point on either axis
+                // adds no region. It jumps straight to the final refresh and leaves the drawn
+                // selection pending.
+                if (Math.Abs(x - downPoint.X) > 120 || Math.Abs(y - downPoint.Y) > 120)
                 {
-                    // A drag ending more than 120 image pixels from the press point on either axis
-                    // adds no region. It jumps straight to the final refresh and leaves the drawn
-                    // selection pending.
-                    if (Math.Abs(x - downPoint.X) > 120 || Math.Abs(y - downPoint.Y) > 120)
+                    if (isDragDraw)
                     {
-                        if (isDragDraw)
-                        {
-                            isDragDraw = false;
-                            goto RETURN;
-                        }
+                        isDragDraw = false;
+                        goto RETURN;
                     }
                 }
 
@@ -356,14 +353,12 @@ namespace WiseDetector
                     x = (int)cropRect.X;
                     y = (int)cropRect.Y;
 
-                    int px = x;
-                    int py = y;
                     int rx = (int)pictureBox1.SelectionRegion.X;
                     int ry = (int)pictureBox1.SelectionRegion.Y;
                     int pwidth = (int)pictureBox1.SelectionRegion.Width;
                     int pheight = (int)pictureBox1.SelectionRegion.Height;
 
-                    if (pointInRect(px, py, rx, ry, pwidth, pheight))
+                    if (pointInRect(x, y, rx, ry, pwidth, pheight))
                     {
                         pictureBox1.isChangeSizeOrMove = false;
                         Cursor.Current = Cursors.Default;

@@ -124,7 +124,7 @@ namespace WiseDetector
         {
             if (isGetinitChannel)
             {
-                DeviceManagerSingleton.Instance.GetDevice(firstItemMac, out Common.FensafenDevice device);
+                DeviceManagerSingleton.Instance.GetDevice(firstItemMac, out FensafenDevice device);
                 CreateChannelBtn(device.MaxChannel);
                 timerGetChannel.Stop();
                 // The cast assumes the hosting form is a WiseDetectorForm.

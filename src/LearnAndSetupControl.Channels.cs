@@ -43,9 +43,9 @@ namespace WiseDetector
             {
                 buttons[i].Checked = i == channel;
             }
-            if (ParentForm as WiseDetectorForm != null)
+            if (ParentForm is WiseDetectorForm form)
             {
-                (ParentForm as WiseDetectorForm).selectChannel = channel;
+                form.selectChannel = channel;
             }
             if (listView1.SelectedItems.Count > 0 && _deviceManager.GetDevice(listView1.SelectedItems[0].SubItems[6].Text, out FensafenDevice device) == FuncResult.Success)
             {

@@ -224,13 +224,11 @@ namespace WiseDetector
                         string tempPath = objectsFilePath + "\\" + file.Name;
                         if (file.Extension == ".bin" && fileNameWithoutExtension != fileName)
                         {
-                            string target = binFilePath;
-                            File.Move(tempPath, target);
+                            File.Move(tempPath, binFilePath);
                         }
                         else if (file.Extension == ".json" && fileNameWithoutExtension != fileName)
                         {
-                            string target = jsonFilePath;
-                            File.Move(tempPath, target);
+                            File.Move(tempPath, jsonFilePath);
                         }
                     }
 
@@ -281,7 +279,7 @@ namespace WiseDetector
                     return;
                 }
 
-                var selectDir = (string)lvObj.SelectedItems[0].SubItems[2].Text;
+                var selectDir = lvObj.SelectedItems[0].SubItems[2].Text;
                 var path = objectDirPath + "\\" + selectDir;
                 // 전체 경로
                 var preFilePath = Path.GetDirectoryName(saveFileDlg.FileName);
@@ -407,7 +405,7 @@ namespace WiseDetector
 
                 if (lvObj.SelectedItems.Count > 0)
                 {
-                    selectDir = (string)lvObj.SelectedItems[0].SubItems[2].Text;
+                    selectDir = lvObj.SelectedItems[0].SubItems[2].Text;
                     // MakeObjectJson runs before the newly selected object's json is loaded.
                     MakeObjectJson();
                 }
@@ -735,7 +733,7 @@ namespace WiseDetector
                 foreach (var dirs in objectInfo.GetDirectories().OrderBy(d => d.Name, StringComparer.OrdinalIgnoreCase))
                 {
                     ListViewItem lvi = new ListViewItem();
-                    lvi.SubItems.Add((lvObj.Items.Count + 1).ToString() ?? "");
+                    lvi.SubItems.Add((lvObj.Items.Count + 1).ToString());
                     lvi.SubItems.Add(dirs.Name);
                     lvObj.Items.Add(lvi);
 

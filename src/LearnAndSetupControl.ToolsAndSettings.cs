@@ -270,7 +270,7 @@ namespace WiseDetector
             // applied and saved.
             if (trackBar_Sensitivity.Value > 0 && trackBar_Sensitivity.Value <= 100)
             {
-                int nRst = (int)wisedet_alg_setSensitivity(_pAlg, (uint)trackBar_Sensitivity.Value);
+                wisedet_alg_setSensitivity(_pAlg, (uint)trackBar_Sensitivity.Value);
 
                 requestResultOntime();
                 // Saves only when an object row is selected, since the JSON belongs to that
@@ -304,12 +304,9 @@ namespace WiseDetector
             {
                 if (this.tableLayoutPanel1.Controls[i] is Panel panel)
                 {
-                    if (panel != null)
+                    if (panel.BorderStyle == BorderStyle.None)
                     {
-                        if (panel.BorderStyle == BorderStyle.None)
-                        {
-                            cnt++;
-                        }
+                        cnt++;
                     }
                 }
             }
@@ -341,26 +338,23 @@ namespace WiseDetector
             {
                 if (this.tableLayoutPanel1.Controls[i] is Panel panel)
                 {
-                    if (panel != null)
+                    if (panel.BorderStyle == BorderStyle.None)
                     {
-                        if (panel.BorderStyle == BorderStyle.None)
+                        if (j < 2)
                         {
-                            if (j < 2)
-                            {
-                                selectColorArr[j++] = panel.BackColor;
-                            }
+                            selectColorArr[j++] = panel.BackColor;
                         }
-                        else
+                    }
+                    else
+                    {
+                        if (selectColorArr[0] == panel.BackColor)
                         {
-                            if (selectColorArr[0] == panel.BackColor)
-                            {
-                                selectColorArr[0] = Color.Empty;
-                            }
+                            selectColorArr[0] = Color.Empty;
+                        }
 
-                            if (selectColorArr[1] == panel.BackColor)
-                            {
-                                selectColorArr[1] = Color.Empty;
-                            }
+                        if (selectColorArr[1] == panel.BackColor)
+                        {
+                            selectColorArr[1] = Color.Empty;
                         }
                     }
                 }
@@ -768,7 +762,7 @@ namespace WiseDetector
                 {
                     // Exports the freshly initialised algorithm to the object's .bin path, so the
                     // saved model matches the reset state.
-                    int retExp = (int)wisedet_alg_exportModel_bstr(_pAlg, this.objectDirPath + @"\" + folderName + @"\" + folderName +".bin");
+                    wisedet_alg_exportModel_bstr(_pAlg, this.objectDirPath + @"\" + folderName + @"\" + folderName +".bin");
                     deleteSnapshot(folderName, true);
                 }
             } 
@@ -783,7 +777,6 @@ namespace WiseDetector
             // sensitivity 80. The track bar and its label are set to the same 80 below so the
             // screen matches the algorithm.
             if (_pAlg != IntPtr.Zero) wisedet_alg_destroy(_pAlg);
-            _pAlg = new IntPtr();    // hangle
             wisedet_alg_create(out _pAlg);
             wisedet_alg_init(this._pAlg);
             wisedet_alg_setSensitivity(_pAlg, 80);
@@ -801,10 +794,7 @@ namespace WiseDetector
             {
                 if (this.tableLayoutPanel1.Controls[i] is Panel panel)
                 {
-                    if (panel != null)
-                    {
-                        panel.BorderStyle = BorderStyle.FixedSingle;
-                    }
+                    panel.BorderStyle = BorderStyle.FixedSingle;
                 }
             }
             selectColorArr[0] = Color.Empty;

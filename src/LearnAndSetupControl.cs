@@ -319,13 +319,10 @@ namespace WiseDetector
 
             ReadFile();
             pic2Playing = true;
-            // The value is replaced by wisedet_alg_create through its out parameter.
-            _pAlg = new IntPtr();
-            int rVal;
-            rVal = (int)wisedet_alg_create(out _pAlg);
-            rVal = (int)wisedet_alg_init(_pAlg);
+            wisedet_alg_create(out _pAlg);
+            wisedet_alg_init(_pAlg);
             // Sensitivity starts at 80 before any model or sample is loaded.
-            rVal = (int)wisedet_alg_setSensitivity(_pAlg, 80);
+            wisedet_alg_setSensitivity(_pAlg, 80);
 
             GetObjectInDirectory(null);
 
@@ -376,7 +373,7 @@ namespace WiseDetector
                 // and a shorter one is used as stored. The user id is always "admin", and SSL is
                 // on only for the exact text "True". Field order must match the columns built in
                 // the constructor: IP, password, HTTP, HTTPS, RTSP, SSL, MAC.
-                _deviceManager.AddDevice("admin", devicedata[1].Length > 20? encription.DecryptXml(devicedata[1]): devicedata[1], devicedata[0], devicedata[2], devicedata[3], devicedata[4], devicedata[5].Equals("True") ? true : false, devicedata[6], ref acDevice);
+                _deviceManager.AddDevice("admin", devicedata[1].Length > 20? encription.DecryptXml(devicedata[1]): devicedata[1], devicedata[0], devicedata[2], devicedata[3], devicedata[4], devicedata[5].Equals("True"), devicedata[6], ref acDevice);
                 // This starts a callback chain of Update, then UpdatedDeviceInfo, then Updated.
                 // Each step asks the device for more and hands over the next handler.
                 acDevice.GetinitInfo(Update);
@@ -570,10 +567,7 @@ namespace WiseDetector
                         return;
                     }
                     pictureBox1.Image = bitmap;
-                    if (isFirstRect)
-                    {
-                    }
-                    else
+                    if (!isFirstRect)
                     {
                         // SetButtonLayout focuses the image: a frame leaves the focus in the
                         // object list, its name edit box or the sensitivity where the user put it.
@@ -615,10 +609,10 @@ namespace WiseDetector
                 // The MAC in column 6 is the key used to look up the device.
                 WiseDetector.Common.DeviceManagerSingleton.Instance.GetDevice(listView1.SelectedItems[0].SubItems[6].Text, out device);
 
-                if (ParentForm as WiseDetectorForm != null)
+                if (ParentForm is WiseDetectorForm form)
                 {
-                    (ParentForm as WiseDetectorForm).selectDevice = device;
-                    (ParentForm as WiseDetectorForm).selectChannel = 0;
+                    form.selectDevice = device;
+                    form.selectChannel = 0;
                 }
                 btnCh1_Click(sender, e);
             }
@@ -696,11 +690,10 @@ namespace WiseDetector
                 #endregion
 
                 pictureBox1.ZoomToFit();
-                int rVal;
 
                 // A trained model opens the snapshot in select mode. An untrained one opens it in
                 // draw mode.
-                rVal = (int)wisedet_alg_istraied(_pAlg, out bTrained);
+                wisedet_alg_istraied(_pAlg, out bTrained);
 
                 if (bTrained)
                 {

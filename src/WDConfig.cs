@@ -11,11 +11,7 @@ namespace WiseDetector
 {
     public class WDConfig
     {
-        /// <summary>
-        /// Path.Combine gets one argument here, so the file name is joined by plain string
-        /// concatenation with a backslash.
-        /// </summary>
-        private string _configFilePath = Path.Combine(Application.StartupPath + @"\WDConfig.xml");
+        private string _configFilePath = Application.StartupPath + @"\WDConfig.xml";
 
         private string _userLanguage = "";
         private string _password = "4321";
