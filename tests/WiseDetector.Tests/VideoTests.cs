@@ -11,7 +11,7 @@ using Xunit;
 namespace WiseDetector.Tests
 {
     /// <summary>
-    /// Live video, reconnect, snapshot and image import (J4, J6) against the camera stand-in.
+    /// Live video, reconnect, snapshot and image import against the camera stand-in.
     /// </summary>
     [Collection("Program")]
     public class VideoTests
