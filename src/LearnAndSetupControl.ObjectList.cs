@@ -431,8 +431,8 @@ namespace WiseDetector
                 // On failure, clearing it skips snapshot cleanup on the next change, since the
                 // load state is unknown.
                 selectDir_back = string.Empty;
-                if (ParentForm is WiseDetectorForm)
-                    CustomUI.LearnProgressDialog.SplashClose(ParentForm as WiseDetectorForm);
+                if (ParentForm is WiseDetectorForm form)
+                    CustomUI.LearnProgressDialog.SplashClose(form);
             }
 
             isVideoStop = false;
